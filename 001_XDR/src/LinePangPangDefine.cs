@@ -1,0 +1,104 @@
+using UnityEngine;
+
+
+internal enum INVENTORY_INDEX
+{
+	/// <summary>
+	/// INVEN_COMBINATION and INVEN_LASTSPURT share index 0, so they name the same slot and ToString
+	/// may return either name.
+	/// </summary>
+	INVEN_COMBINATION = 0,
+	INVEN_LASTSPURT = 0,
+	INVEN_MULTIPLE_SCORE = 1,
+	INVEN_EASYCOMBO = 2,
+}
+
+internal enum MailType
+{
+	MT_HPREQ = 1,
+	MT_HPGIFT = 2,
+	MT_HPREQGIFT = 3,
+}
+
+internal enum RareItemType
+{
+	RIT_NONE = 0,
+	RIT_ALL_2COLOR = 1,
+	RIT_ADD_PLAYTIME_2SEC = 2,
+	RIT_CLEAR_BLOCK = 3,
+}
+
+internal enum RareItemType_V3
+{
+	RIT_V3_NONE = 0,
+	RIT_V3_COLOR_SPLASH = 1,
+	RIT_V3_TIME_PLUS = 2,
+	RIT_V3_COMBINATION = 3,
+	RIT_V3_SPECIAL_BONUS = 4,
+}
+
+internal enum LangType
+{
+	CL_ENGLISH = 1,
+	CL_JAPANESE = 2,
+}
+
+
+
+internal enum LINEPANGPANG_ERROR_CODE
+{
+	ERR_SUCCESS = 0,
+	/// <summary>
+	/// Failure is -1, distinct from every positive server code below.
+	/// </summary>
+	ERR_FAILED = -1,
+
+	/// <summary>
+	/// This is a range base. The following codes count up from it, 0x10000 + 1 = 65537.
+	/// </summary>
+	ANS_COMMON_ERROR = 0x00010000,
+
+	ERR_MESSAGE_LOAD_FAILED,		//65537
+	ERR_MESSAGE_NOT_FOUND,			//65538
+	ERR_INVALID_USERNO,			//65539
+	ERR_CANNOT_FIND_USER,			//65540
+
+	/// <summary>
+	/// This is the base for game errors, 0x20000 = 131072. The trailing numbers stay right only
+	/// while no member is inserted above them.
+	/// </summary>
+	ANS_ERROR = 0x00020000,
+
+	ERR_FREEHP_IS_ALREADY_FULL,		//131073
+	ERR_NOT_HP_ADDTIME,				//131074
+	ERR_HSP_SYNC_CALL_FAILED,		//131075
+	ERR_HSP_ASYNC_CALL_FAILED,		//131076
+	ERR_INVALID_MAIL_ID,			//131077
+	ERR_INVALID_MAIL_TYPE,			//131078
+	ERR_INVALID_HPITEMCODE,			//131079
+	ERR_INVALID_CASHITEMCODE,		//131080
+	ERR_INVALID_GAMEITEMCODE,		//131081
+	ERR_INVALID_RAREITEMCODE,		//131082
+	ERR_EXCEED_MAX_HPCOUNT,			//131083
+	ERR_EXCEED_MAX_CASH,			//131084
+	ERR_NOT_ENOUGH_CASH,			//131085
+	ERR_NOT_ENOUGH_ITEM_LEVEL,		//131086
+	ERR_UPDATE_SCORE_FAILED,		//131087
+	ERR_EXCEED_GIVEHP_COUNT,		//131088
+	ERR_CANNOT_GIVEHP,				//131089
+	ERR_EXCEED_REQHP_COUNT,			//131090
+	ERR_CANNOT_REQHP,				//131091
+	ERR_EXCEED_INVITE_COUNT,		//131092
+	ERR_INVITE_INVITE,				//131093
+	ERR_INVALID_FRIENDTYPE,			//131094
+	ERR_NOT_ENOUGH_INVENITEM,		//131095
+	ERR_DAILYBONUS_EXCEED_HP,		//131096
+	ERR_DAILYBONUS_EXCEED_ITEM,		//131097
+	ERR_DAILYBONUS_NOT_ENOUGH_LEVEL,//131098
+}
+
+public enum GAME_MODE
+{
+	CLASSIC = 0,
+	TIMEATTACK
+};

@@ -1,0 +1,65 @@
+using UnityEngine;
+
+/// <summary>
+/// Sounds
+/// </summary>
+public enum SoundTags {
+	/// <summary>
+	/// Values are implicit, and MAX equals the number of sounds before it. New tags belong above
+	/// MAX.
+	/// </summary>
+	LobbyMusic,
+	Ready,
+	Start,
+	Music,
+	Select,
+	Move,
+	Combo1,
+	Combo2,
+	Combo3,
+	Combo4,
+	Combo5,
+	Combo6,
+	Combo7,
+	Combo8,
+	Combo9,
+	Combo10,
+	HyperExp3,
+	HyperExp1,
+	HyperExp2,
+	Hyper,
+	Alarm,	
+	Hint,
+	Refresh,
+	Button,
+	PlayButton,
+	PlayButton2,
+	Timeup,
+	Blinded,
+	Sighted,
+	Locked,
+	Fever,
+	CounterBuzz,
+	NewHeart,
+	NewRuby,
+	ItemMinus,
+	Guide,
+	Popup,
+	Close,
+	Levelup,
+	Best,
+	Result,
+	Buy,
+	LastBonus,
+	RareItemOpen,
+	TimeAdded,
+	FallRainbowBall,
+	HitRainbowBall,
+	DailyBonusOpen,
+	SpinButton,
+	Spinning,
+	SpinStop,
+	NormalSpin,
+	Mission,
+	MAX
+}

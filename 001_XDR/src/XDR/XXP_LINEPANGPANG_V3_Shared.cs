@@ -1,0 +1,4 @@
+using XDR;
+using XDR.Translator;
+
+namespace XDR {}
