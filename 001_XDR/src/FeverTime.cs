@@ -166,7 +166,7 @@ public class FeverTime : CaramelBehaviour {
             for (i = 0; i < X; i++) {
                 for (j = 0; j < Y; j++) {
                     jewel = jewels[i, j];
-                    if (jewel && jewel.equipped == Equipment.Type.None) {
+                    if (jewel && jewel.equipped == Equipment.None) {
                         idle.Add(jewel);
                     }
                 }

@@ -69,7 +69,7 @@ public class GiftControl : CaramelBehaviour
 			if (elem == null)
 			{ continue; }
 			// 엘리먼트가 존재하지 않으면 continue;
-			if (elem._userNo == caramel.user._number || elem._userNo == 0)
+			if (elem._userNo == (long)caramel.user._number || elem._userNo == 0)
 			{ 
 				// 진저라면 continue;
 				continue;

@@ -301,7 +301,7 @@ public class ItemShop : SpriteManager
 			_spinItem[i].SetToggleState("UnChecked");
 		}
 		
-		items &= ~CalvirixItem.SpinItems;
+		items &= ~CalvirixItem.SpinItem;
 		_buySlots[3].Hide(true);
 		
 		items &= ~CalvirixItem.LastSpurt;

@@ -879,7 +879,7 @@ public class Jewel : MonoBehaviour {
 
     public class AttachedSprite : JewelCommand
     {
-        protected int _sort = (int)Jewel.Flyweights.Group.Empty;
+        protected int _sort;
         protected int _index;
         protected PackedSprite _sprite;
 

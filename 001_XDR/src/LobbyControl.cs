@@ -578,7 +578,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		var tryingLogin = (loginState == LoginState.Trying);
 		
 		IMessage msg;
-		if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V2_MainUIToC.Code, out msg)) {
+		if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V2_MainUIToC.nMsgID, out msg)) {
 			OnMainUI(msg as XXP_LINEPANGPANG_V2_MainUIToC);
 		}
 		else {
@@ -590,14 +590,14 @@ public class LobbyControl : CaramelBehaviour, Scene {
 			SetLoginState(LoginState.Succeeded);
 			SetState(LobbyState.Main);
 			
-			if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V3_NoticeListToC.Code, out msg)) {
+			if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V3_NoticeListToC.nMsgID, out msg)) {
 				Logger.Log("XXP_LINEPANGPANG_V3_NoticeListToC");
 				XXP_LINEPANGPANG_V3_NoticeListToC noticeList = msg as XXP_LINEPANGPANG_V3_NoticeListToC;
 				if (noticeList != null) {
 					_noticePopup.Show(noticeList);
 					// Consumed extras are removed from the lobby so a later join does not show
 					// them again.
-					lobby._extras.Remove(XXP_LINEPANGPANG_V3_NoticeListToC.Code);
+					lobby._extras.Remove(XXP_LINEPANGPANG_V3_NoticeListToC.nMsgID);
 				}
 			}
 			else {
@@ -605,15 +605,15 @@ public class LobbyControl : CaramelBehaviour, Scene {
 				Logger.Log("XXP_LINEPANGPANG_V3_NoticeListToC is null");
 			}
 			
-			if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V2_EventRewardNotiToC.Code, out msg)) {
+			if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V2_EventRewardNotiToC.nMsgID, out msg)) {
 				XXP_LINEPANGPANG_V2_EventRewardNotiToC eventReward = msg as XXP_LINEPANGPANG_V2_EventRewardNotiToC;
 				if (eventReward != null) {
 					OnEventReward(eventReward);
-					lobby._extras.Remove(XXP_LINEPANGPANG_V2_EventRewardNotiToC.Code);
+					lobby._extras.Remove(XXP_LINEPANGPANG_V2_EventRewardNotiToC.nMsgID);
 				}
 			}
 			
-			if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V2_DailyBonusInfoLoginToC.Code, out msg)) {
+			if (lobby._extras.TryGetValue(XXP_LINEPANGPANG_V2_DailyBonusInfoLoginToC.nMsgID, out msg)) {
 				XXP_LINEPANGPANG_V2_DailyBonusInfoLoginToC dailyBonusInfoLogin = msg as XXP_LINEPANGPANG_V2_DailyBonusInfoLoginToC;
 				if (dailyBonusInfoLogin != null) {
 					SetState(LobbyState.DailyBonus);
@@ -622,7 +622,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 					// With the login daily bonus shown, the ranking request is deferred until the
 					// slot machine completes, through its complete delegate.
 					requestScoreboard = null;
-					lobby._extras.Remove(XXP_LINEPANGPANG_V2_DailyBonusInfoLoginToC.Code);
+					lobby._extras.Remove(XXP_LINEPANGPANG_V2_DailyBonusInfoLoginToC.nMsgID);
 				}
 			}
 		}
@@ -700,7 +700,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 	
 	private void OnRelayLobby(IMessage[] messages) {
 		foreach (var msg in messages) {
-			switch (msg.GetID()) {
+			switch ((uint)msg.GetID()) {
 			case (uint)MessageID.GiveHeartFriendInMailBoxToCID:
 				OnGiveHPFriendInMailBox(msg as XXP_LINEPANGPANG_V2_GiveHPFriendInMailBoxToC);
 				break;
@@ -1594,7 +1594,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 			itemPurchasing.ResetSpinItems();
 		}
 		
-		_result.OnRestartResponse();
+		_result.OnRestartResponse(true);
 		
 		// The ranking list and the item panel share one spot on the main board, so showing one
 		// parks the other under _popups.

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using XXP_LINEPANGPANG_SinglePlayNewRecordResultToC = PangYa_LINEPANGPANG_V3.PangYa_LINEPANGPANG_SinglePlayNewRecordResultToC;
-
 public class NewRecord : Report
 {	
 	public SpriteText				_score = null;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using XXP_LINEPANGPANG_V3_NoticeListToC = PangYa_LINEPANGPANG_V3.PangYa_LINEPANGPANG_V3_NoticeListToC;
-using XXP_LINEPANGPANG_V3_NoticeInfo = PangYa_LINEPANGPANG_V3.PangYa_LINEPANGPANG_V3_NoticeInfo;
-
 /// <summary>
 /// Shows server notices one at a time from the front of the received list. Closing removes the
 /// front notice and tries the next.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using XXP_LINEPANGPANG_FriendRankingInfo = PangYa_LINEPANGPANG_V2.PangYa_LINEPANGPANG_V2_FriendRankingInfo;
 using XXP_LINEPANGPANG_GiveHPFirendToS = PangYa_LINEPANGPANG_V3.PangYa_LINEPANGPANG_GiveHPFirendToS;
 
 /// <summary>

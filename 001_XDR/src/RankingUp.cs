@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using XDR;
+using static CaramelBehaviour;
 
 /// <summary>
 /// Ranking-up popup showing both players' nick, rank and score. Photos download anew each time it

@@ -310,9 +310,9 @@ public class Scoreboard : CaramelBehaviour, IItemListener {
         if (jewels.Count == 0) return 0;
 
         hitTime = Time.time;
-        // The sound is clamped to Combo_N5, so combos of 4 and above share one sound. This assumes
-        // Combo_N1..Combo_N5 are consecutive.
-        var tag = SoundTags.Combo_N1 + Mathf.Min(SoundTags.Combo_N5 - SoundTags.Combo_N1, combo);
+        // The sound is clamped to Combo5, so combos of 4 and above share one sound. This assumes
+        // Combo1..Combo5 are consecutive.
+        var tag = SoundTags.Combo1 + Mathf.Min(SoundTags.Combo5 - SoundTags.Combo1, combo);
         Speaker.instance.Play(tag);
 
         if (combo == 0) return 0;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using XDR;
 using Crittercism.Reporting;
+using static CaramelBehaviour;
 
 /// <summary>
 /// One row of the shop list. The category picks the purchase path, and a nonzero userNo makes a

@@ -80,7 +80,7 @@ public partial class Stage {
       if (focus && focus.Contains(j)) {
         return;
       }
-      focus = new Jewel.Focus(j);
+      focus = new Jewel.Focus(j, marker);
       focus.Load(); 
       j.Add(focus);
     }

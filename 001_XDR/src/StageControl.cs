@@ -274,7 +274,7 @@ public class StageControl : CaramelBehaviour, Scene
         SwitchToLobby(LobbyState.Main);
         // After leaving, asks for the user's friend ranking from offset 0.
         LobbyRelay(
-            MakeMessage(typeof(XXP_TELRERO_FriendRankingToS), "userNo", (long)caramel.user._number, "rankingOffset", 0U)
+            MakeMessage(typeof(XXP_LINEPANGPANG_FriendRankingToS), "userNo", (long)caramel.user._number, "rankingOffset", 0U)
             );
         _stage.inputEnabled = true;
     }

@@ -6,7 +6,7 @@ using XDR.Translator;
 /// Client-to-server request that starts a single-play session. The layout is an optional ID, then
 /// userNo, then two count-prefixed lists.
 /// </summary>
-public sealed class XXP_TELRERO_V3_SinglePlayStartToS : XDR.IMessage
+public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 {
 	public const int nMsgID = 161318250;
 	/// <summary>
@@ -18,7 +18,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayStartToS : XDR.IMessage
 	public long userNo;
 	public List<long> buyGameItemCodeList;
 	public List<byte> useInventoryItemList;
-	public XXP_TELRERO_V3_SinglePlayStartToS()
+	public XXP_LINEPANGPANG_V3_SinglePlayStartToS()
 	{
 		this.bSubMessageFlag = false;
 		this.buyGameItemCodeList = new List<long>();
@@ -34,7 +34,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayStartToS : XDR.IMessage
 	}
 	public override string GetName()
 	{
-		return "XXP_TELRERO_V3_SinglePlayStartToS";
+		return "XXP_LINEPANGPANG_V3_SinglePlayStartToS";
 	}
 	public override int GetLength()
 	{
@@ -101,7 +101,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayStartToS : XDR.IMessage
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
 			if (value != 161318250)
 			{
-				throw new XDR.XDRException("XXP_TELRERO_V3_SinglePlayStartToS.Load() - Invalid message identifier");
+				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayStartToS.Load() - Invalid message identifier");
 			}
 		}
 		this.userNo = Serializer.LoadLong(stream);
@@ -136,7 +136,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayStartToS : XDR.IMessage
 /// Server reply to the start request. The fields are read in declaration order, with rareItemInfo
 /// last.
 /// </summary>
-public sealed class XXP_TELRERO_V3_SinglePlayStartToC : XDR.IMessage
+public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 {
 	public const int nMsgID = 114463834;
 	private bool bSubMessageFlag;
@@ -147,13 +147,13 @@ public sealed class XXP_TELRERO_V3_SinglePlayStartToC : XDR.IMessage
 	public ushort remainSec;
 	public uint cash;
 	public bool enableRareItem;
-	public XXP_TELRERO_RareItemInfo rareItemInfo;
-	public XXP_TELRERO_V3_SinglePlayStartToC()
+	public XXP_LINEPANGPANG_RareItemInfo rareItemInfo;
+	public XXP_LINEPANGPANG_V3_SinglePlayStartToC()
 	{
 		this.bSubMessageFlag = false;
 		// LoadMessage fills this existing instance rather than creating one, and GetLength and
 		// Save read it too. It has to be non-null before any of them run.
-		this.rareItemInfo = new XXP_TELRERO_RareItemInfo();
+		this.rareItemInfo = new XXP_LINEPANGPANG_RareItemInfo();
 	}
 	public override int GetID()
 	{
@@ -161,7 +161,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayStartToC : XDR.IMessage
 	}
 	public override string GetName()
 	{
-		return "XXP_TELRERO_V3_SinglePlayStartToC";
+		return "XXP_LINEPANGPANG_V3_SinglePlayStartToC";
 	}
 	public override int GetLength()
 	{
@@ -198,7 +198,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayStartToC : XDR.IMessage
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
 			if (value != 114463834)
 			{
-				throw new XDR.XDRException("XXP_TELRERO_V3_SinglePlayStartToC.Load() - Invalid message identifier");
+				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayStartToC.Load() - Invalid message identifier");
 			}
 		}
 		this.errCode = Serializer.LoadInt(stream);
@@ -286,7 +286,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToS : XDR.IMessage
 /// <summary>
 /// Server reply to the score report. The fixed fields come first, then the nested myInfo.
 /// </summary>
-public sealed class XXP_TELRERO_V3_SinglePlayResultToC : XDR.IMessage
+public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 {
 	public const int nMsgID = 213157770;
 	private bool bSubMessageFlag;
@@ -301,13 +301,13 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToC : XDR.IMessage
 	public uint rewardExp;
 	public uint bestScore;
 	public bool doRestart;
-	public XXP_TELRERO_MyInfo myInfo;
-	public XXP_TELRERO_V3_SinglePlayResultToC()
+	public XXP_LINEPANGPANG_MyInfo myInfo;
+	public XXP_LINEPANGPANG_V3_SinglePlayResultToC()
 	{
 		this.bSubMessageFlag = false;
 		// LoadMessage fills this existing instance, and GetLength and Save also use it. Keep it
 		// allocated.
-		this.myInfo = new XXP_TELRERO_MyInfo();
+		this.myInfo = new XXP_LINEPANGPANG_MyInfo();
 	}
 	public override int GetID()
 	{
@@ -315,7 +315,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToC : XDR.IMessage
 	}
 	public override string GetName()
 	{
-		return "XXP_TELRERO_V3_SinglePlayResultToC";
+		return "XXP_LINEPANGPANG_V3_SinglePlayResultToC";
 	}
 	public override int GetLength()
 	{
@@ -357,7 +357,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToC : XDR.IMessage
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
 			if (value != 213157770)
 			{
-				throw new XDR.XDRException("XXP_TELRERO_V3_SinglePlayResultToC.Load() - Invalid message identifier");
+				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayResultToC.Load() - Invalid message identifier");
 			}
 		}
 		this.errCode = Serializer.LoadInt(stream);
@@ -385,12 +385,12 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToC : XDR.IMessage
 /// <summary>
 /// Client-to-server daily bonus request. The only field after the optional ID is userNo.
 /// </summary>
-public sealed class XXP_TELRERO_V3_DailyBonusInfoToS : XDR.IMessage
+public sealed class XXP_LINEPANGPANG_V3_DailyBonusInfoToS : XDR.IMessage
 {
 	public const int nMsgID = 229329386;
 	private bool bSubMessageFlag;
 	public long userNo;
-	public XXP_TELRERO_V3_DailyBonusInfoToS()
+	public XXP_LINEPANGPANG_V3_DailyBonusInfoToS()
 	{
 		this.bSubMessageFlag = false;
 	}
@@ -400,7 +400,7 @@ public sealed class XXP_TELRERO_V3_DailyBonusInfoToS : XDR.IMessage
 	}
 	public override string GetName()
 	{
-		return "XXP_TELRERO_V3_DailyBonusInfoToS";
+		return "XXP_LINEPANGPANG_V3_DailyBonusInfoToS";
 	}
 	public override int GetLength()
 	{
@@ -426,7 +426,7 @@ public sealed class XXP_TELRERO_V3_DailyBonusInfoToS : XDR.IMessage
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
 			if (value != 229329386)
 			{
-				throw new XDR.XDRException("XXP_TELRERO_V3_DailyBonusInfoToS.Load() - Invalid message identifier");
+				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_DailyBonusInfoToS.Load() - Invalid message identifier");
 			}
 		}
 		this.userNo = Serializer.LoadLong(stream);

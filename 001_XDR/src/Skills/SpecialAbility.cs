@@ -28,7 +28,7 @@ namespace Skills
 			while (_jewels.Count > 0)
 			{
 				Jewel j = this.Select();
-				if (j == null || j.equipped != Equipment.NoEquipment ) { continue; }
+				if (j == null || j.equipped != Equipment.None ) { continue; }
 				j.PutMark(_equipment);
 				break;
 			}

@@ -1,0 +1,4 @@
+// Imported by some messages; nothing in it is used.
+namespace XDR.Communication
+{
+}

@@ -1,0 +1,44 @@
+using System.IO;
+using System.Net;
+using XDR;
+using XDR.Translator;
+
+public sealed class XXP_LINEPANGPANG_FriendRankingToS : XDR.IMessage
+{
+   /** the write/load function doesn't write/read message ID if this flag is true */
+   bool bSubMessageFlag;
+   public const int nMsgID = 31759914;
+   public long userNo;
+   public uint rankingOffset;
+
+   public XXP_LINEPANGPANG_FriendRankingToS() { bSubMessageFlag = false; }
+   public override int GetID() { return nMsgID; }
+   public override string GetName() { return "XXP_LINEPANGPANG_FriendRankingToS"; }
+
+   public override int GetLength()
+   {
+      int nLength = 0;
+      if (!bSubMessageFlag) nLength += Serializer.GetIntLength(nMsgID);
+      nLength += Serializer.GetLongLength(userNo);
+      nLength += Serializer.GetUIntLength(rankingOffset);
+      return nLength;
+   }
+
+   public override void Save(BinaryWriter stream)
+   {
+      if (!bSubMessageFlag) stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
+      Serializer.SaveLong(stream, userNo);
+      Serializer.SaveUInt(stream, rankingOffset);
+   }
+
+   public override void Load(BinaryReader stream)
+   {
+      if (!bSubMessageFlag && IPAddress.NetworkToHostOrder(stream.ReadInt32()) != nMsgID)
+         throw new XDRException("XXP_LINEPANGPANG_FriendRankingToS.Load() - Invalid message identifier");
+      userNo = Serializer.LoadLong(stream);
+      rankingOffset = Serializer.LoadUInt(stream);
+   }
+
+   public override void SetSubMessageFlag(bool bSubMessageFlag) { this.bSubMessageFlag = bSubMessageFlag; }
+   public override bool GetSubMessageFlag() { return bSubMessageFlag; }
+}

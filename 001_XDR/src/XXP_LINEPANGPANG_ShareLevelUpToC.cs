@@ -1,0 +1,44 @@
+using System.IO;
+using System.Net;
+using XDR;
+using XDR.Translator;
+
+public sealed class XXP_LINEPANGPANG_ShareLevelUpToC : XDR.IMessage
+{
+   /** the write/load function doesn't write/read message ID if this flag is true */
+   bool bSubMessageFlag;
+   public const int nMsgID = 72403210;
+   public int errCode;
+   public uint friendIndex;
+
+   public XXP_LINEPANGPANG_ShareLevelUpToC() { bSubMessageFlag = false; }
+   public override int GetID() { return nMsgID; }
+   public override string GetName() { return "XXP_LINEPANGPANG_ShareLevelUpToC"; }
+
+   public override int GetLength()
+   {
+      int nLength = 0;
+      if (!bSubMessageFlag) nLength += Serializer.GetIntLength(nMsgID);
+      nLength += Serializer.GetIntLength(errCode);
+      nLength += Serializer.GetUIntLength(friendIndex);
+      return nLength;
+   }
+
+   public override void Save(BinaryWriter stream)
+   {
+      if (!bSubMessageFlag) stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
+      Serializer.SaveInt(stream, errCode);
+      Serializer.SaveUInt(stream, friendIndex);
+   }
+
+   public override void Load(BinaryReader stream)
+   {
+      if (!bSubMessageFlag && IPAddress.NetworkToHostOrder(stream.ReadInt32()) != nMsgID)
+         throw new XDRException("XXP_LINEPANGPANG_ShareLevelUpToC.Load() - Invalid message identifier");
+      errCode = Serializer.LoadInt(stream);
+      friendIndex = Serializer.LoadUInt(stream);
+   }
+
+   public override void SetSubMessageFlag(bool bSubMessageFlag) { this.bSubMessageFlag = bSubMessageFlag; }
+   public override bool GetSubMessageFlag() { return bSubMessageFlag; }
+}

@@ -1,0 +1,36 @@
+using System.IO;
+using System.Net;
+using XDR;
+using XDR.Translator;
+
+public sealed class XXP_LINEPANGPANG_SinglePlayItemUnLockResultToC : XDR.IMessage
+{
+   /** the write/load function doesn't write/read message ID if this flag is true */
+   bool bSubMessageFlag;
+   public const int nMsgID = 27711850;
+
+   public XXP_LINEPANGPANG_SinglePlayItemUnLockResultToC() { bSubMessageFlag = false; }
+   public override int GetID() { return nMsgID; }
+   public override string GetName() { return "XXP_LINEPANGPANG_SinglePlayItemUnLockResultToC"; }
+
+   public override int GetLength()
+   {
+      int nLength = 0;
+      if (!bSubMessageFlag) nLength += Serializer.GetIntLength(nMsgID);
+      return nLength;
+   }
+
+   public override void Save(BinaryWriter stream)
+   {
+      if (!bSubMessageFlag) stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
+   }
+
+   public override void Load(BinaryReader stream)
+   {
+      if (!bSubMessageFlag && IPAddress.NetworkToHostOrder(stream.ReadInt32()) != nMsgID)
+         throw new XDRException("XXP_LINEPANGPANG_SinglePlayItemUnLockResultToC.Load() - Invalid message identifier");
+   }
+
+   public override void SetSubMessageFlag(bool bSubMessageFlag) { this.bSubMessageFlag = bSubMessageFlag; }
+   public override bool GetSubMessageFlag() { return bSubMessageFlag; }
+}
