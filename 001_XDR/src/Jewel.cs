@@ -168,7 +168,7 @@ public class Jewel : MonoBehaviour {
     public int seqCount { get { return _sequence == null ? 0 : _sequence.Count; } }
     public bool hyper { get { return (equipped & Equipment.Hyper) == (Equipment.Hyper); } }
     /// <summary>
-    /// Animation indices 7 to 14 are treated as mature hyper. Real hyper blocks play colour + 7 or
+    /// Animation indices 7 to 20 are treated as mature hyper: real hyper blocks play colour + 7 or
     /// colour + 14.
     /// </summary>
     public bool hyperMature
@@ -176,7 +176,7 @@ public class Jewel : MonoBehaviour {
         get
         {
             int akn = (int)Category.Max;
-            return hyper && sprite.CurAnimIndex >= akn && !(sprite.CurAnimIndex > akn * 2);
+            return hyper && sprite.CurAnimIndex >= akn && !(sprite.CurAnimIndex >= akn * 3);
         }
     }
     public bool hyperNominee

@@ -29,11 +29,12 @@ namespace Host
         }
 
         /// <summary>The client framework's object: the session (CaramelBehaviour.caramel) with no
-        /// login and no lobby.</summary>
+        /// login and no lobby; and the frame-rate overlay.</summary>
         public static Caramel Framework()
         {
             var g = Obj("caramel");
-            g.AddComponent<CaramelController>();
+            g.AddComponent<CaramelController>()._logLevel = Player.logLevel;
+            Obj("FPS").AddComponent<FPS>();   // the frame-rate overlay; removes its object unless the log level is above zero
             return g.AddComponent<Caramel>();
         }
 

@@ -11,6 +11,8 @@
 //   wait SECONDS          runs frames for that much game time
 //   show                  prints the visible texts, the tappable controls and the board
 //   quit
+// Env LOG_LEVEL (default 0) is the client controller's log level (a scene-file value): above zero the
+// frame-rate overlay (FPS) draws its "FPS = n" label, which `show` prints.
 // The game's log lines go to standard output as they happen; the Player's own complaints go to
 // standard error. Tests drive the same through the public class (Player.Start, Do, ...).
 using System;
@@ -98,6 +100,9 @@ namespace Host
         public TextWriter output, error;
         public string scene { get; private set; }
 
+        /// <summary>The client controller's log level (CaramelController._logLevel): env LOG_LEVEL, else 0.</summary>
+        public static int logLevel = int.TryParse(Environment.GetEnvironmentVariable("LOG_LEVEL"), out var l) ? l : 0;
+
         public Player(TextWriter output = null, TextWriter error = null)
         {
             this.output = output ?? Console.Out;
@@ -117,7 +122,6 @@ namespace Host
             var type = typeof(Player).Assembly.GetType("Host." + scene + "Scene");
             if (type == null || !typeof(SceneBuilder).IsAssignableFrom(type)) throw new ArgumentException("no scene " + scene);
             Runtime.Reset();
-            Runtime.exceptions.Clear();
             Runtime.log = Log;
             Application.SetLevelName(scene);
             this.scene = scene;
@@ -161,11 +165,7 @@ namespace Host
 
         static float F(string[] a, int i) { return float.Parse(a[i], CultureInfo.InvariantCulture); }
 
-        public void Frame()
-        {
-            try { Runtime.Frame(); }
-            catch (Exception e) { Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
-        }
+        public void Frame() { Runtime.Frame(); }
 
         public void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
@@ -187,7 +187,7 @@ namespace Host
 
         public bool Tap(string what)
         {
-            var c = Control(what);
+            var c = what.Length > 0 ? Control(what) : null;
             if (c != null)
             {
                 bool ok;

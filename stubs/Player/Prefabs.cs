@@ -22,7 +22,7 @@ namespace Host
                 SceneBuilder.Button("Prev", root, tip, "OnPrevButtonClicked").gameObject,
                 SceneBuilder.Button("Next", root, tip, "OnNextButtonClicked").gameObject,
             };
-            tip._page = SceneBuilder.Text("PageNumber", root);
+            tip._page = SceneBuilder.Text("Number", root);
             tip._closeBtn = SceneBuilder.Button("Close", root, tip, "OnCloseButtonClicked").gameObject;
             tip._tutorialOkBtn = SceneBuilder.Button("OK", root, tip, "OnTutorialOKButtonClicked").gameObject;
             return root;
