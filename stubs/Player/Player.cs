@@ -4,7 +4,7 @@
 // components with blank placeholders, then reads typed commands, one a line, on standard input and
 // runs frames for them:
 //   tap PATH              a tap on the button (toggle, radio, OnGUI button) at that object path, or
-//                         with that object name or label
+//                         with that object name or label; rows of a list are "Row(Clone)", "Row(Clone)[1]", ...
 //   touch X Y             a touch in screen points (640 x 960, y up): began, ended
 //   drag X1 Y1 X2 Y2      a touch that begins at the first point and moves to the second
 //   key NAME              a key press and release (KeyCode name) for the scripts that read OnGUI
@@ -247,11 +247,18 @@ namespace Host
                 foreach (var t in r.GetComponentsInChildren<Transform>()) yield return t.gameObject;
         }
 
+        /// <summary>"/a/b"; a child named like earlier siblings (a list's rows) gets "[n]", n of them
+        /// before it, so each path is unique ("List/Row(Clone)", "List/Row(Clone)[1]", ...).</summary>
         public static string Path(GameObject g)
         {
-            var s = g.name;
-            for (var t = g.transform.parent; t; t = t.parent) s = t.gameObject.name + "/" + s;
-            return "/" + s;
+            var s = "";
+            for (var t = g.transform; t; t = t.parent)
+            {
+                int n = 0;
+                if (t.parent) foreach (Transform c in t.parent) { if (c == t) break; if (c.gameObject.name == t.gameObject.name) n++; }
+                s = "/" + t.gameObject.name + (n > 0 ? "[" + n + "]" : "") + s;
+            }
+            return s;
         }
 
         /// <summary>A live object by path ("/a/b", or "a/b" below any object named a) or name.</summary>
@@ -323,8 +330,10 @@ namespace Host
             {
                 var t = g.GetComponent<SpriteText>();
                 if (t && !t.IsHidden() && !string.IsNullOrEmpty(t.Text)) s.AppendLine("text    " + Path(g) + "  \"" + t.Text + "\"");
+                var d = g.GetComponent<DynamicText>();
+                if (d && !d.IsHidden() && !string.IsNullOrEmpty(d.Text)) s.AppendLine("text    " + Path(g) + "  \"" + d.Text + "\"");
             }
-            foreach (var l in GUI.drawn) if (!GUI.buttons.Contains(l)) s.AppendLine("text    \"" + l + "\"");
+            foreach (var l in GUI.drawn) if (l != "" && !GUI.buttons.Contains(l)) s.AppendLine("text    \"" + l + "\"");
             foreach (var g in Objects())
             {
                 var c = g.GetComponent<AutoSpriteControlBase>();

@@ -457,6 +457,7 @@ namespace UnityEngine
             if (t.IsValueType || v is string) return v;
             if (v is Array a)
             {
+                if (a.Rank > 1) return a.Clone(); // a table of values (int[,], string[,])
                 var r = Array.CreateInstance(t.GetElementType(), a.Length);
                 for (int i = 0; i < a.Length; i++)
                 {
