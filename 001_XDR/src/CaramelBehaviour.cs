@@ -65,11 +65,7 @@ public class CaramelBehaviour : MonoBehaviour {
     IMessage msg = (IMessage)Activator.CreateInstance(type);
     for (int i = 0; i + 1 < fieldValuePairs.Length; i += 2) {
       FieldInfo field = type.GetField((string)fieldValuePairs[i]);
-      object value = fieldValuePairs[i + 1];
-      if (value is IConvertible && value.GetType() != field.FieldType) {
-        value = Convert.ChangeType(value, field.FieldType);
-      }
-      field.SetValue(msg, value);
+      field.SetValue(msg, fieldValuePairs[i + 1]);
     }
     return msg;
   }

@@ -23,6 +23,7 @@ public class RubyGiftPopup : PackedSprite
 	
 	public void ShowTextMessage(string text)
     {
+        gameObject.SetActiveRecursively(true);
         _textMessage.Text = text;
         _textMessage.Hide(false);
     }

@@ -103,9 +103,10 @@ public class GameServer : IServer {
 		state.hp += n;
 	}
 
-	/// <summary>A file beside the data file as a file:// URL with the revision query the portrait loader reads.</summary>
-	string Photo(string file) {
-		return string.IsNullOrEmpty(file) ? string.Empty : new Uri(Path.Combine(folder, file)).AbsoluteUri + "?r=" + state.photoRev + "&size=s";
+	/// <summary>A file beside the data file as a file:// URL with the revision query the portrait loader reads; the user's
+	/// number makes it that user's own URL (the loader queues downloads by URL).</summary>
+	string Photo(string file, long userNo) {
+		return string.IsNullOrEmpty(file) ? string.Empty : new Uri(Path.Combine(folder, file)).AbsoluteUri + "?r=" + state.photoRev + "&size=s&user=" + userNo;
 	}
 
 	XXP_LINEPANGPANG_MyInfo MyInfo() {
@@ -117,9 +118,9 @@ public class GameServer : IServer {
 	List<XXP_LINEPANGPANG_FriendRankingInfo> Ranking(bool lastWeek) {
 		var s = state;
 		var rows = new List<XXP_LINEPANGPANG_FriendRankingInfo> { new XXP_LINEPANGPANG_FriendRankingInfo { userNo = s.userNo, nick = s.nick,
-			photoURL = Photo(s.photo), rankingScore = lastWeek ? s.lastScore : s.score, bestScore = s.bestScore } };
+			photoURL = Photo(s.photo, s.userNo), rankingScore = lastWeek ? s.lastScore : s.score, bestScore = s.bestScore } };
 		rows.AddRange(s.friends.Where(f => f.plays).Select(f => new XXP_LINEPANGPANG_FriendRankingInfo { userNo = f.userNo, nick = f.nick,
-			photoURL = Photo(f.photo), rankingScore = lastWeek ? f.lastScore : f.score, bestScore = f.bestScore, remainGiveHPSec = GiveSec(f.userNo) }));
+			photoURL = Photo(f.photo, f.userNo), rankingScore = lastWeek ? f.lastScore : f.score, bestScore = f.bestScore, remainGiveHPSec = GiveSec(f.userNo) }));
 		rows = rows.OrderByDescending(r => r.rankingScore).ToList();
 		foreach (var r in rows) r.rank = 1 + rows.Count(o => o.rankingScore > r.rankingScore);
 		return rows;
@@ -134,7 +135,7 @@ public class GameServer : IServer {
 	}
 
 	List<XXP_LINEPANGPANG_SimpleFriendInfo> Friends(Func<Friend, bool> which) {
-		return state.friends.Where(which).Select(f => new XXP_LINEPANGPANG_SimpleFriendInfo { userNo = f.userNo, nick = f.nick, photoURL = Photo(f.photo) }).ToList();
+		return state.friends.Where(which).Select(f => new XXP_LINEPANGPANG_SimpleFriendInfo { userNo = f.userNo, nick = f.nick, photoURL = Photo(f.photo, f.userNo) }).ToList();
 	}
 
 	int GiveHeart(long userNo) {
@@ -267,7 +268,7 @@ public class GameServer : IServer {
 			return One(new XXP_LINEPANGPANG_LinkUpLineToC());
 		case XXP_LINEPANGPANG_V2_MailListToS _:
 			return One(new XXP_LINEPANGPANG_V2_MailListToC { mailList = s.mail.Select(m => new PangYa_LINEPANGPANG_V2.PangYa_LINEPANGPANG_V2_MailInfo {
-				mailID = m.mailID, mailType = m.type, friendUserNo = m.from, friendNick = F(m.from)?.nick ?? "", photoURL = Photo(F(m.from)?.photo) }).ToList() });
+				mailID = m.mailID, mailType = m.type, friendUserNo = m.from, friendNick = F(m.from)?.nick ?? "", photoURL = Photo(F(m.from)?.photo, m.from) }).ToList() });
 		case PangYa_LINEPANGPANG_V3.PangYa_LINEPANGPANG_UseHPInMailBoxToS_2 m: {
 			var mail = s.mail.Find(x => x.mailID == m.mailID);
 			int e = mail == null ? E("ERR_INVALID_MAIL_ID") : mail.type == 1 ? E("ERR_INVALID_MAIL_TYPE") : s.hp >= MaxHP ? E("ERR_EXCEED_MAX_HPCOUNT") : 0;
@@ -287,7 +288,7 @@ public class GameServer : IServer {
 		}
 		case XXP_LINEPANGPANG_V2_CashMailListToS _:
 			return One(new XXP_LINEPANGPANG_V2_CashMailListToC { mailList = s.rubyGifts.Select(g => new XXP_LINEPANGPANG_V2_CashMailInfo {
-				mailID = g.mailID, friendUserNo = g.from, friendNick = F(g.from)?.nick ?? "", photoURL = Photo(F(g.from)?.photo), cash = g.cash }).ToList() });
+				mailID = g.mailID, friendUserNo = g.from, friendNick = F(g.from)?.nick ?? "", photoURL = Photo(F(g.from)?.photo, g.from), cash = g.cash }).ToList() });
 		case XXP_LINEPANGPANG_V2_AcceptCashInCashMailBoxToS m: {
 			var gift = s.rubyGifts.Find(g => g.mailID == m.mailID);
 			if (gift != null && s.cash + gift.cash <= MaxCash) { s.rubyGifts.Remove(gift); s.cash += gift.cash; }
@@ -386,8 +387,8 @@ public class GameServer : IServer {
 		if (record) r.Add(new XXP_LINEPANGPANG_SinglePlayNewRecordResultToC { bestScore = s.bestScore });
 		if (rank < oldRank) {
 			var other = s.friends.Where(f => f.plays && f.score > oldScore && f.score <= s.score).OrderByDescending(f => f.score).First();
-			r.Add(new XXP_LINEPANGPANG_SinglePlayRankingResultToC { rank = (uint)rank, score = s.score, nick = s.nick, photoURL = Photo(s.photo),
-				otherUserNo = other.userNo, otherUserNick = other.nick, otherUserPhotoURL = Photo(other.photo), otherUserRank = (uint)RankOf(other.score, other.userNo),
+			r.Add(new XXP_LINEPANGPANG_SinglePlayRankingResultToC { rank = (uint)rank, score = s.score, nick = s.nick, photoURL = Photo(s.photo, s.userNo),
+				otherUserNo = other.userNo, otherUserNick = other.nick, otherUserPhotoURL = Photo(other.photo, other.userNo), otherUserRank = (uint)RankOf(other.score, other.userNo),
 				otherUserScore = other.score });
 		}
 		if (s.gameItems.Any(i => i.lvLimit > oldLevel && i.lvLimit <= s.level) || s.spinItems.Any(i => i.lvLimit > oldLevel && i.lvLimit <= s.level)) {

@@ -48,6 +48,7 @@ namespace Host
 
             var gift = lc._giftControl._rubyGiftPopup = lc._shop._rubyGiftPopup = Add<RubyGiftPopup>("RubyGiftPopup", popups);
             gift._textMessage = Label("Message", gift.gameObject);
+            gift._textMessage.globalization = new string[0];   // its text is the game's, set as it shows
             Buttons(gift.gameObject, gift, "Confirm", "Close:OnCloseButtnClicked");
 
             var bonus = lc._slotmachine._resultPopup = Add<DailyBonusResult>("DailyBonusResult", popups);

@@ -138,6 +138,8 @@ namespace Host
             st._musicVolume = Add<UISlider>("Music", settings);
             st._effectVolume = Add<UISlider>("Effect", settings);
             st._clientVersion = Label("ClientVersion", settings);
+            st._clientVersion.globalization = new string[0];   // the game's text, set at the board's start
+            Caramel.instance.controller._clientVersion = typeof(Caramel).Assembly.GetName().Version.ToString(3);   // the build's version
             st._sno = Text("UserNumber", settings);
             Buttons(settings, st, "Commerce", "Cs", "Help", "HowToPlay", "Notice", "UserNo", "Policy");
             Buttons(settings, lc, "Close:OnCloseSettingButtonClicked");
@@ -248,6 +250,7 @@ namespace Host
             row._icon = Sprite("Icon", row.gameObject, Anim("Small"), Anim("Medium"), Anim("Large"));
             row._quantity = Text("Quantity", row.gameObject);
             row._price = Text("Price", row.gameObject);
+            (row._bonus = Add<GlobalText>("Bonus", row.gameObject)).globalization = new string[0];   // the game's text
             return row;
         }
 

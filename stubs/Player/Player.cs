@@ -8,8 +8,9 @@
 //   touch X Y             a touch in screen points (640 x 960, y up): began, ended
 //   drag X1 Y1 X2 Y2      a touch that begins at the first point and moves to the second
 //   key NAME              a key press and release (KeyCode name) for the scripts that read OnGUI
+//   slide PATH VALUE      moves the slider at that path to the value (0 to 1), as a drag on it does
 //   wait SECONDS          runs frames for that much game time
-//   show                  prints the visible texts, the tappable controls and the board
+//   show                  prints the visible texts, the tappable controls (a slider with its value) and the board
 //   quit
 // Env LOG_LEVEL (default 0) is the client controller's log level (a scene-file value): above zero the
 // frame-rate overlay (FPS) draws its "FPS = n" label, which `show` prints.
@@ -150,6 +151,7 @@ namespace Host
                     case "touch": Touch(new Vector2(F(a, 1), F(a, 2))); break;
                     case "drag": Drag(new Vector2(F(a, 1), F(a, 2)), new Vector2(F(a, 3), F(a, 4))); break;
                     case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); break;
+                    case "slide": Slide(a[1], F(a, 2)); break;
                     case "wait": Wait(F(a, 1)); break;
                     case "show": output.Write(Show()); output.Flush(); break;
                     case "quit": return false;
@@ -230,6 +232,15 @@ namespace Host
             Frame();
             Input.SetTouches();
             Frame();
+        }
+
+        public bool Slide(string what, float value)
+        {
+            var s = Control(what) as UISlider;
+            if (s == null) { error.WriteLine("no slider " + what); return false; }
+            s.Value = value;
+            Frame();
+            return true;
         }
 
         public void Key(KeyCode key)
@@ -338,7 +349,8 @@ namespace Host
             {
                 var c = g.GetComponent<AutoSpriteControlBase>();
                 if (!c || c.IsHidden() || !c.controlIsEnabled || c is UIProgressBar) continue;
-                s.AppendLine("control " + Path(g) + (string.IsNullOrEmpty(c.Text) ? "" : "  \"" + c.Text + "\""));
+                s.AppendLine("control " + Path(g) + (string.IsNullOrEmpty(c.Text) ? "" : "  \"" + c.Text + "\"")
+                    + (c is UISlider slider ? "  = " + slider.Value.ToString(CultureInfo.InvariantCulture) : ""));
             }
             foreach (var b in GUI.buttons) s.AppendLine("control \"" + b + "\"");
             if (Objects().Any(g => g.GetComponent<Stage>()))

@@ -94,6 +94,6 @@ namespace Multilingual
 		public static string MyGiftMgs = "{0} sent you {1} rubies.";
 		public static string OnGiftSent = "Your gift has been sent.";
 		// {0} rubies
-		public static string OnGiftAccepted = "You received {0} rubies.";
+		public static string OnGiftAccepted = "Gift accepted! You now have {0} rubies.";
 	}
 }
