@@ -59,14 +59,15 @@ public class DownloadTests
         }
 
         var loaded = new List<string>();
-        UDownload.QueueList("file://" + dir + "/list.unity3d", null, (path, data) => loaded.Add(path + "=" + File.ReadAllText((string)data)));
+        System.Action<string, object> load = (path, data) => loaded.Add(path + "=" + File.ReadAllText((string)data));
+        UDownload.QueueList("file://" + dir + "/list.unity3d", null, load);
         Drain();
         Assert.Equal(new[] { "data/a.bytes=hello" }, loaded);
 
         // The source is gone: the second pass can only take the extracted copy from the cache.
         File.Delete(Path.Combine(dir, "data_a.bytes.bytes.unity3d"));
         list._items = new List<UDownloadList.Item> { new UDownloadList.Item("data/a.bytes", 3, UDownloadList.Bundle.ZippedRaw) };
-        UDownload.QueueList("file://" + dir + "/list.unity3d", null, (path, data) => loaded.Add(path + "=" + File.ReadAllText((string)data)));
+        UDownload.QueueList("file://" + dir + "/list.unity3d", null, load);
         Drain();
         Assert.Equal(new[] { "data/a.bytes=hello", "data/a.bytes=hello" }, loaded);
     }

@@ -7,20 +7,16 @@ using System.Text.RegularExpressions;
 using Host;
 using UnityEngine;
 using Xunit;
+using static LobbyRun;
 
 /// <summary>The lobby's jobs J18-J20, J22-J24, through the Lobby scene as a player runs them.</summary>
 public class LobbyExtrasTests
 {
-    static LobbyControl lc { get { return LobbyRun.lc; } }
-    static string Desc(string name) { return LobbyRun.Desc(name); }
-
     /// <summary>Play, Play: the rare item offer pops up at the round start.</summary>
     static Player Offer(int type, uint price)
     {
         var p = LobbyRun.LogIn(s => s.rareItem = new GameServer.GameItem { itemCode = 501, type = (byte)type, price = price, bonusRate = 20 });
-        p.Tap("/Lobby/Main/Play");
-        p.Wait(0.3f);
-        p.Tap("/Lobby/Main/Play");
+        p.Play();
         Assert.True(p.Until(() => Player.Control("RareItemPopup/Buy") != null, 1));
         Assert.Equal(price.ToString(), p.Text("/Lobby/Main/RareItemPopup/Price"));
         return p;
@@ -47,7 +43,7 @@ public class LobbyExtrasTests
         Assert.True(p.Round());
         Assert.Equal(CalvirixItem.None, StageControl.instance._items);
         Assert.Equal(30u, LobbyRun.data.cash);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -55,7 +51,7 @@ public class LobbyExtrasTests
     {
         var p = LobbyRun.LogIn();
         p.Tap("/Lobby/Main/DailyBonus");
-        Assert.Equal(string.Format(Desc("DailyBonusLevelLimit"), 7), p.Dialog());
+        Assert.Equal(F("DailyBonusLevelLimit", 7), p.Dialog());
 
         p = LobbyRun.LogIn(s => s.level = 7);
         var sm = lc._slotmachine;
@@ -72,7 +68,7 @@ public class LobbyExtrasTests
         // the reels stopped on three alike, the result's count went to the inventory
         Assert.All(sm._columns, c => Assert.Contains(c, i => i.transform.localPosition.y == 0 && i.category == sm._slotAlignment[0]));
         Assert.Equal("+" + (LobbyRun.data.inventory.Sum(n => n) - before), p.Text("/Lobby/DailyBonus/DailyBonusResult/Count"));
-        Assert.True(p.Until(() => p.Text("/Lobby/DailyBonus/FootText") == string.Format(Desc("NextFreeSpin"), 23, 59), 1));
+        Assert.True(p.Until(() => p.Text("/Lobby/DailyBonus/FootText") == F("NextFreeSpin", 23, 59), 1));
         Assert.True(sm._freeSpinLabel.IsHidden());
         Assert.False(sm._rubySpinLabel.IsHidden());
         Assert.Equal(30u, LobbyRun.data.cash);
@@ -86,7 +82,7 @@ public class LobbyExtrasTests
         p.Wait(0.5f);   // the free-spin info the machine asks for after a result (its answer shows the board)
         p.Tap("DailyBonus/Close");
         Assert.Equal(LobbyState.Main, lc.state);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -119,7 +115,8 @@ public class LobbyExtrasTests
         p = LobbyRun.LogIn(s => { notices(s); s.exp = 599; });
         Assert.Equal("Welcome back!", p.Text("/Lobby/Main/NoticePopup/List/NoticeItem(Clone)/Message"));
         p.Tap("NoticePopup/Close");
-        Assert.True(p.Play());
+        p.Play();
+        Assert.True(p.Round());
         Assert.True(p.Until(() => lc._result.gameObject.active, 70));
         Assert.Equal(Desc("ItemUnlock"), p.Dialog());
         Assert.True(lc._rewardPopup.gameObject.active);
@@ -127,7 +124,7 @@ public class LobbyExtrasTests
         Assert.Equal(3, lc._hearts.count);
         p.Tap("RewardPopup/Confirm");
         Assert.False(lc._rewardPopup.gameObject.active);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -159,7 +156,7 @@ public class LobbyExtrasTests
         p.Tap("Okay");
         Assert.True(p.Until(() => p.Dialog() == Desc("WarningInviteFriend"), 1));
         Assert.Equal(1, list.Count);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -190,7 +187,7 @@ public class LobbyExtrasTests
         Assert.Equal(0.9f, lc._settings._effectVolume.Value);
         p.Tap("Settings/HowToPlay");
         Assert.Equal("1/7", p.Text("/HelpTip(Clone)/Number"));
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -217,6 +214,6 @@ public class LobbyExtrasTests
         Assert.True(File.GetLastWriteTime(file(200001)) > old);
         Assert.Equal(old, File.GetLastWriteTime(file(200002)));
         Assert.Equal(16, LobbyRun.Row(1)._profile.renderer.material.mainTexture.width);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 }

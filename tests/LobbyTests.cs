@@ -29,13 +29,12 @@ static class LobbyRun
 
     public static RankingListItem Row(int i) { return lc._rankingList.GetItem(i) as RankingListItem; }
 
-    /// <summary>Play, then Play again on the item panel; true when the round runs.</summary>
-    public static bool Play(this Player p)
+    /// <summary>Play, then Play again on the item panel.</summary>
+    public static void Play(this Player p)
     {
         p.Tap("/Lobby/Main/Play");
         p.Wait(0.3f);
         p.Tap("/Lobby/Main/Play");
-        return p.Round();
     }
 
     /// <summary>Frames until the round's timer runs on a settled board; the tutorial's OK is
@@ -51,7 +50,8 @@ static class LobbyRun
     /// <summary>A UI text of the game's string table (internal to the game).</summary>
     public static string Desc(string name) { return (string)typeof(LobbyControl).Assembly.GetType("desc").GetProperty(name).GetValue(null); }
 
-    public static void NoFault() { Assert.Empty(Runtime.exceptions); }
+    /// <summary>The UI text filled in with the arguments.</summary>
+    public static string F(string name, params object[] args) { return string.Format(Desc(name), args); }
 }
 
 /// <summary>The lobby's jobs J8-J12, J17, J21, J25, through the Lobby scene as a player runs them.</summary>
@@ -71,7 +71,7 @@ public class LobbyTests
         Assert.Equal(new[] { 0, 0, 0, 1, 1 }, Array.ConvertAll(LobbyRun.lc._hearts._sprites, h => h.CurAnimIndex));
         p.Wait(2);
         Assert.Matches(@"^4:5\d$", p.Text("/Lobby/Main/Hearts/HeartTimer"));
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -85,6 +85,19 @@ public class LobbyTests
         p.Tap("Yes");
         Assert.True(p.Until(() => LobbyRun.lc._rankingList.Count > 0, 5));
         Assert.Equal(LobbyState.Main, LobbyRun.lc.state);
+    }
+
+    [Fact]
+    public void J8_ARelayToAStoppedServerLeavesTheLobby()
+    {
+        LobbyRun.LogIn();
+        var caramel = Caramel.instance;
+        XLO.Client.XLO.Listen(Platform.Settings.server, null);
+        caramel.controller.XLobbyRelay(CaramelBehaviour.MakeMessage(typeof(XXP_LINEPANGPANG_FriendRankingToS),
+            "userNo", (long)caramel.user._number, "rankingOffset", 0u));
+        Assert.False(caramel.noError);
+        Assert.Null(caramel.joinedLobby);
+        Assert.True(caramel.HasFlavor("Disconnected.Lobby"));
     }
 
     [Fact]
@@ -109,7 +122,7 @@ public class LobbyTests
         Assert.True(p.Tap("LastWeekRanking(Clone)/OK"));
         Assert.Equal(LobbyState.Main, LobbyRun.lc.state);
         Assert.Null(GameObject.Find("LastWeekRanking(Clone)"));
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -127,7 +140,7 @@ public class LobbyTests
         Assert.True(p.Until(() => p.Dialog() == LobbyRun.Desc("WarningSendHeart"), 1));
         p.Tap("Okay");
         Assert.Null(p.Dialog());
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -148,7 +161,7 @@ public class LobbyTests
         p.Tap("Okay");
         Assert.True(p.Until(() => p.Dialog() == LobbyRun.Desc("WarningRequestHeart"), 1));
         Assert.Equal(2, list.Count);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -161,7 +174,7 @@ public class LobbyTests
         Assert.Equal(0, LobbyRun.lc._hearts._sprites[3].CurAnimIndex);
         p.Wait(1.5f);
         Assert.Matches(@"^7:5\d$", p.Text("/Lobby/Main/Hearts/HeartTimer"));
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -185,16 +198,14 @@ public class LobbyTests
         Level.Board((0, 3, 5), (1, 3, 5), (2, 4, 5));
         p.Drag(2, 4, 2, 3);
         Assert.True(p.Until(() => Scoreboard.instance.score >= 200, 2));
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
     public void J17_WithNoHeartsPlayOffersTheRefill()
     {
         var p = LobbyRun.LogIn(s => s.hp = 0);
-        p.Tap("/Lobby/Main/Play");
-        p.Wait(0.3f);
-        p.Tap("/Lobby/Main/Play");
+        p.Play();
         Assert.True(p.Until(() => Player.Control("HeartRefill/Refill") != null, 1));
         Assert.False(StageControl.instance.gameObject.active);
         p.Tap("HeartRefill/Refill");
@@ -206,7 +217,8 @@ public class LobbyTests
     public void J21_TheResultThenNewRecordLevelUpAndRankingUpInTurn_ShareToAFriend()
     {
         var p = LobbyRun.LogIn(s => { s.playCount = 6; s.bestScore = 0; s.score = 0; s.exp = 599; s.friends[2].score = 100; });
-        Assert.True(p.Play());
+        p.Play();
+        Assert.True(p.Round());
         Level.Board((0, 3, 5), (1, 3, 5), (2, 4, 5));
         p.Drag(2, 4, 2, 3);
         Assert.True(p.Until(() => LobbyRun.lc._result.gameObject.active, 70));
@@ -235,14 +247,15 @@ public class LobbyTests
         p.Tap("RankingUp/Close");
         Assert.True(p.Until(() => LobbyRun.lc._rankingList.Count > 0, 1));
         Assert.Equal("Me", LobbyRun.Row(2)._nickname.Text);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
     public void J21_RestartFromTheResultPlaysAgain()
     {
         var p = LobbyRun.LogIn(s => s.playCount = 6);
-        Assert.True(p.Play());
+        p.Play();
+        Assert.True(p.Round());
         Assert.True(p.Until(() => LobbyRun.lc._result.gameObject.active, 70));
         p.Tap("Result/Restart");
         Assert.True(p.Until(() => Player.Control("ItemShop/NewHyper") != null, 1));
@@ -250,16 +263,14 @@ public class LobbyTests
         p.Tap("/Lobby/Main/Play");
         Assert.True(p.Until(() => StageControl.instance.updatingTimer, 10));
         Assert.Equal(1, LobbyRun.data.hp);
-        LobbyRun.NoFault();
+        Level.NoFault();
     }
 
     [Fact]
     public void J25_TheLobbyOfTheLastRoundIsJoinedNext()
     {
         var p = LobbyRun.LogIn();
-        p.Tap("/Lobby/Main/Play");
-        p.Wait(0.3f);
-        p.Tap("/Lobby/Main/Play");
+        p.Play();
         Assert.True(p.Until(() => StageControl.instance.gameObject.active, 5));
         uint joined = Caramel.instance.joinedLobby._id;
         LobbyRun.LogIn(s => {   // seeded so that a random choice would take another lobby

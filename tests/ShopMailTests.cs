@@ -6,7 +6,6 @@ using static LobbyRun;
 /// <summary>The mailbox, ruby gifts and the shops (J13-J16), through the Lobby scene as a player runs them.</summary>
 public class ShopMailTests
 {
-    static string F(string name, params object[] args) { return string.Format(Desc(name), args); }
     static ShopListItem Shop(int i) { return lc._shop._shopList.GetItem(i) as ShopListItem; }
 
     [Fact]
@@ -41,7 +40,7 @@ public class ShopMailTests
         Assert.True(p.Until(() => !m._loading.active, 1));
         Assert.False(m._noMessages.IsHidden());
         Assert.Null(Player.Control("AcceptAll"));
-        NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -77,7 +76,7 @@ public class ShopMailTests
         }
         finally { XInAppGoogle.Billing.paid = false; }
         Assert.Equal(40u, data.cash);
-        NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -104,7 +103,7 @@ public class ShopMailTests
         Assert.Equal(996, data.hp);
         p.Tap("Okay");
         Assert.Equal(ShopListItem.Category.Ruby, Shop(0).category);
-        NoFault();
+        Level.NoFault();
     }
 
     [Fact]
@@ -133,6 +132,6 @@ public class ShopMailTests
         Assert.Equal("85", lc._rubyCount.Text);
         Assert.Equal(85u, data.cash);
         Assert.Null(Player.Control("RubyGiftPopup/Confirm"));
-        NoFault();
+        Level.NoFault();
     }
 }

@@ -192,14 +192,14 @@ public class StageTests
         foreach (var (count, page) in new[] { (0, "Page0"), (5, "Page6") })
         {
             var p = Level.Start(count);
-            Assert.True(p.Until(() => p.Find("/HelpTip(Clone)/OK"), 5));
+            Assert.True(p.Until(() => GameObject.Find("/HelpTip(Clone)/OK"), 5));
             p.Wait(3);
             Assert.False(StageControl.instance.updatingTimer);
-            Assert.NotNull(p.Find("/HelpTip(Clone)/" + page));
-            Assert.Equal(1, p.Find("/HelpTip(Clone)").GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith("Page")));
+            Assert.NotNull(GameObject.Find("/HelpTip(Clone)/" + page));
+            Assert.Equal(1, GameObject.Find("/HelpTip(Clone)").GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith("Page")));
             p.Do("tap OK");
             Assert.True(p.Until(() => StageControl.instance.updatingTimer, 5));
-            Assert.Null(p.Find("/HelpTip(Clone)"));
+            Assert.Null(GameObject.Find("/HelpTip(Clone)"));
         }
         Level.NoFault();
     }
@@ -210,14 +210,14 @@ public class StageTests
         var p = Level.Start();
         Level.Board((0, 3, 5), (1, 3, 5), (2, 4, 5));
         p.Do("tap Pause");
-        Assert.NotNull(p.Find("/Game/PauseMenu"));
+        Assert.NotNull(GameObject.Find("/Game/PauseMenu"));
         float elapsed = StageControl.instance.elapsed;
         p.Drag(2, 4, 2, 3);
         p.Wait(2);
         Assert.Equal(elapsed, StageControl.instance.elapsed);
         Assert.Equal(0, Scoreboard.instance.score);
         p.Do("tap Resume");
-        Assert.Null(p.Find("/Game/PauseMenu"));
+        Assert.Null(GameObject.Find("/Game/PauseMenu"));
         p.Drag(2, 4, 2, 3);
         p.Wait(1);
         Assert.True(StageControl.instance.elapsed > elapsed);
@@ -228,7 +228,7 @@ public class StageTests
         Assert.True(p.Until(() => StageControl.instance.updatingTimer, 5));
         Assert.Equal(2, p.log.Count(l => l == "Stage.Begin"));
         Assert.Equal(0, Scoreboard.instance.score);
-        Assert.Null(p.Find("/Game/PauseMenu"));
+        Assert.Null(GameObject.Find("/Game/PauseMenu"));
 
         p.Do("tap Pause");
         p.Do("tap Quit");

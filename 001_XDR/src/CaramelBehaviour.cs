@@ -58,8 +58,7 @@ public class CaramelBehaviour : MonoBehaviour {
   }
 
   /// <summary>
-  /// A new message of the type with its public fields set from name, value pairs. A number of
-  /// another type is converted to the field's type.
+  /// A new message of the type with its public fields set from name, value pairs.
   /// </summary>
   public static IMessage MakeMessage(Type type, params object[] fieldValuePairs) {
     IMessage msg = (IMessage)Activator.CreateInstance(type);

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Boost item codes of the game-item shop list; ItemShop maps toggle index i to code i + 1.
 /// </summary>

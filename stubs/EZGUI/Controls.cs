@@ -16,7 +16,7 @@
 //          method takes one IUIObject; an exception it throws reaches the caller;
 //       4. a UIButton goes back to state 0 and calls Highlight(0, 2).
 //   Wiring fields: MonoBehaviour scriptWithMethodToInvoke; string methodToInvoke.
-//   string Text (get/set): the control's label, the Text of its `spriteText` when that is set.
+//   string Text (get/set): the control's label.
 //   Controls are sprites: IsHidden(), controlIsEnabled, and object activity decide tappability.
 //   UIStateToggleBtn.states: the state names, {"UnChecked", "Checked"} unless the scene sets others;
 //     StateNum/StateName read the current one.
@@ -37,20 +37,13 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 {
     public MonoBehaviour scriptWithMethodToInvoke;
     public string methodToInvoke = "";
-    /// <summary>The control's label, if it has one.</summary>
-    public SpriteText spriteText;
-    string _text = "";
 
     protected EZValueChangedDelegate changeDelegate;
 
     public bool controlIsEnabled { get; set; } = true;
 
-    /// <summary>The label's text (kept on the control when it has no label).</summary>
-    public string Text
-    {
-        get { return spriteText ? spriteText.Text : _text; }
-        set { if (spriteText) spriteText.Text = value; else _text = value; }
-    }
+    /// <summary>The control's label.</summary>
+    public string Text { get; set; } = "";
 
     public void SetValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate = del; }
 

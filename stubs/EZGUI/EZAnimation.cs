@@ -3,10 +3,10 @@
 // a coroutine on EZAnimator.instance over game time: after `delay` it takes its start value, calls
 // the start delegate, moves the value with the interpolator each frame, and after `duration` sets
 // the end value and calls the completion delegate (`running` is still true while it runs). With
-// both a start and an end value given, every mode goes from start to end; with only an end value,
-// To goes from the current value to it, From from it to the current value, and By from the current
-// value to the current value plus it. Stop() ends a tween where it is, without the completion
-// delegate; a tween whose subject is destroyed ends the same way. Positions and scales are local.
+// both a start and an end value given, every mode goes from start to end; with only an end value
+// (the game gives one only with To), it goes from the current value to it. Stop() ends a tween
+// where it is, without the completion delegate; a tween whose subject is destroyed ends the same
+// way. Positions and scales are local.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -28,12 +28,7 @@ public abstract class EZAnimation
 
     public bool running { get { return _running; } }
 
-    public bool Stop()
-    {
-        bool was = _running;
-        _running = false;
-        return was;
-    }
+    public void Stop() { _running = false; }
 
     public static Interpolator GetInterpolator(EASING_TYPE type)
     {
@@ -66,7 +61,7 @@ public abstract class EZAnimation
 
     protected void Run(Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
     {
-        interpolator = interp ?? GetInterpolator(EASING_TYPE.Linear);
+        interpolator = interp;
         duration = dur;
         this.delay = delay;
         _startDelegate = startDel;
@@ -140,30 +135,24 @@ public class EZAnimator : MonoBehaviour
 public abstract class AnimateVector3 : EZAnimation
 {
     protected GameObject subject;
-    ANIM_MODE _mode;
     bool _hasStart;
-    Vector3 _start, _dest, _from, _to;
+    Vector3 _from, _to;
 
     protected abstract Vector3 Value { get; set; }
 
-    protected void Setup(GameObject sub, ANIM_MODE mode, bool hasStart, Vector3 start, Vector3 dest)
+    protected void Setup(GameObject sub, bool hasStart, Vector3 start, Vector3 dest)
     {
         subject = sub;
-        _mode = mode;
         _hasStart = hasStart;
-        _start = start;
-        _dest = dest;
+        _from = start;
+        _to = dest;
     }
 
     protected override bool Live { get { return subject; } }
 
     protected override void Begin()
     {
-        Vector3 cur = Value;
-        if (_hasStart) { _from = _start; _to = _dest; }
-        else if (_mode == ANIM_MODE.From) { _from = _dest; _to = cur; }
-        else if (_mode == ANIM_MODE.By) { _from = cur; _to = cur + _dest; }
-        else { _from = cur; _to = _dest; }
+        if (!_hasStart) _from = Value;
         Value = _from;
     }
 
@@ -182,7 +171,7 @@ public class AnimatePosition : AnimateVector3
     public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
     {
         var a = new AnimatePosition();
-        a.Setup(sub, mode, false, Vector3.zero, dest);
+        a.Setup(sub, false, Vector3.zero, dest);
         a.Run(interp, dur, delay, startDel, del);
         return a;
     }
@@ -190,7 +179,7 @@ public class AnimatePosition : AnimateVector3
     public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 start, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
     {
         var a = new AnimatePosition();
-        a.Setup(sub, mode, true, start, dest);
+        a.Setup(sub, true, start, dest);
         a.Run(interp, dur, delay, startDel, del);
         return a;
     }
@@ -207,7 +196,7 @@ public class AnimateScale : AnimateVector3
     public static AnimateScale Do(GameObject sub, ANIM_MODE mode, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
     {
         var a = new AnimateScale();
-        a.Setup(sub, mode, false, Vector3.zero, dest);
+        a.Setup(sub, false, Vector3.zero, dest);
         a.Run(interp, dur, delay, startDel, del);
         return a;
     }

@@ -1,7 +1,7 @@
 // Stand-in for the UI toolkit's scroll list and list rows, written from the game's calls, not from
 // the maker's source. Nothing is drawn or clipped. A list makes its rows from a template: the clone
 // is parented under the list, made active, given the next Index and stacked downwards (each row as
-// high as its tallest sprite or text, itemSpacing between rows). Removing a row re-indexes the rest.
+// high as its tallest sprite or text). Removing a row re-indexes the rest. Nothing scrolls.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -41,10 +41,8 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
 public class UIScrollList : MonoBehaviour, IUIObject
 {
     public Vector2 viewableArea;
-    public float itemSpacing;
 
     [NonSerialized] readonly List<UIListItemContainer> _items = new List<UIListItemContainer>();
-    float _scrollPosition; // 0 (top) to 1 (bottom)
 
     public int Count { get { return _items.Count; } }
 
@@ -54,7 +52,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
         {
             float h = 0f;
             foreach (UIListItemContainer item in _items) h += item.Extent;
-            return h + itemSpacing * Mathf.Max(_items.Count - 1, 0);
+            return h;
         }
     }
 
@@ -90,7 +88,6 @@ public class UIScrollList : MonoBehaviour, IUIObject
     {
         foreach (UIListItemContainer item in _items) Drop(item, destroy);
         _items.Clear();
-        _scrollPosition = 0f;
     }
 
     void Drop(UIListItemContainer item, bool destroy)
@@ -107,21 +104,12 @@ public class UIScrollList : MonoBehaviour, IUIObject
         {
             if (!item) continue;
             item.transform.localPosition = new Vector3(0f, -y, item.transform.localPosition.z);
-            y += item.Extent + itemSpacing;
+            y += item.Extent;
         }
     }
 
-    public void ScrollListTo(float pos) { _scrollPosition = Mathf.Clamp01(pos); }
-
-    /// <summary>Scrolls so the row's top is at the view's top (as far as the content allows).</summary>
-    public void ScrollToItem(int index, float scrollTime)
-    {
-        float top = 0f;
-        for (int i = 0; i < index && i < _items.Count; ++i) top += _items[i].Extent + itemSpacing;
-        float range = ContentExtents - viewableArea.y;
-        ScrollListTo(range > 0f ? top / range : 0f);
-    }
-
-    /// <summary>Nothing is clipped, so there is no camera to update.</summary>
+    /// <summary>Nothing is drawn or clipped, so there is no scroll position to keep and no camera to update.</summary>
+    public void ScrollListTo(float pos) { }
+    public void ScrollToItem(int index, float scrollTime) { }
     public void UpdateCamera() { }
 }

@@ -15,11 +15,8 @@ public class SpriteText : MonoBehaviour
     public float lineSpacing = 1.1f;
 
     bool _hidden;
-    SpriteFont _spriteFont;
-    Material _fontMaterial;
 
     public virtual void Start() { }
-    protected virtual void OnEnable() { }
     protected virtual void OnDisable() { }
     public virtual void OnDestroy() { }
 
@@ -33,14 +30,8 @@ public class SpriteText : MonoBehaviour
     public bool IsHidden() { return _hidden; }
     public void SetColor(Color c) { color = c; }
 
-    public void SetFont(SpriteFont newFont, Material fontMaterial)
-    {
-        _spriteFont = newFont;
-        _fontMaterial = fontMaterial;
-        UpdateMesh();
-    }
-
-    /// <summary>Nothing is drawn, so there is no mesh to rebuild.</summary>
+    /// <summary>Nothing is drawn, so there is no font to keep and no mesh to rebuild.</summary>
+    public void SetFont(SpriteFont newFont, Material fontMaterial) { }
     public void UpdateMesh() { }
 
     public Vector3 UnclippedTopLeft { get { return transform.position; } }
@@ -57,12 +48,8 @@ public class SpriteText : MonoBehaviour
     }
 }
 
-/// <summary>A font made from a font definition asset.</summary>
-public class SpriteFont
-{
-    public readonly TextAsset fontDef;
-    public SpriteFont(TextAsset fontDef) { this.fontDef = fontDef; }
-}
+/// <summary>A font made from a font definition asset (nothing is drawn, so it holds nothing).</summary>
+public class SpriteFont { }
 
 public static class FontStore
 {
@@ -73,7 +60,7 @@ public static class FontStore
     {
         if (fontDef == null) return null;
         SpriteFont f;
-        if (!fonts.TryGetValue(fontDef, out f)) fonts[fontDef] = f = new SpriteFont(fontDef);
+        if (!fonts.TryGetValue(fontDef, out f)) fonts[fontDef] = f = new SpriteFont();
         return f;
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the UI toolkit's sprite classes, written from the game's calls, not from the maker's
-// source. Sprites keep their state (animation, frame, hidden, colour, size, UVs) and draw nothing.
+// source. Sprites keep their state (animation, frame, hidden, colour, size) and draw nothing, so
+// where their pixels come from (anchor, texture pixels, UVs) is not kept.
 // A sprite's animations are the scene's: `animations = new[] { new UVAnimation { name = "pop",
 // frameCount = 4, framerate = 15, loopCycles = 0 } }` (each one's index is its place). A sprite
 // advances its current animation in Update over game time, so an inactive sprite does not advance.
@@ -19,10 +20,6 @@ public abstract class SpriteRoot : MonoBehaviour
     public bool autoResize;
     public float width;
     public float height;
-    public ANCHOR_METHOD anchor;
-    public Vector2 lowerLeftPixel;
-    public Vector2 pixelDimensions;
-    public Rect uvRect = new Rect(0, 0, 1, 1);
 
     bool _hidden;
     [NonSerialized] bool _started;
@@ -40,10 +37,10 @@ public abstract class SpriteRoot : MonoBehaviour
     public bool IsHidden() { return _hidden; }
     public virtual void SetColor(Color c) { color = c; }
     public virtual void SetSize(float width, float height) { this.width = width; this.height = height; }
-    public void SetAnchor(ANCHOR_METHOD a) { anchor = a; }
-    public void SetLowerLeftPixel(int x, int y) { lowerLeftPixel = new Vector2(x, y); }
-    public void SetPixelDimensions(int x, int y) { pixelDimensions = new Vector2(x, y); }
-    public void SetUVs(Rect uv) { uvRect = uv; }
+    public void SetAnchor(ANCHOR_METHOD a) { }
+    public void SetLowerLeftPixel(int x, int y) { }
+    public void SetPixelDimensions(int x, int y) { }
+    public void SetUVs(Rect uv) { }
 }
 
 public abstract class SpriteBase : SpriteRoot

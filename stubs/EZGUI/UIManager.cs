@@ -10,7 +10,6 @@ public class EZCameraSettings
 {
     public Camera camera;
     public LayerMask mask;
-    public float rayDepth;
 }
 
 public class UIManager : MonoBehaviour
@@ -47,7 +46,7 @@ public class UIManager : MonoBehaviour
     public void AddCamera(Camera cam, LayerMask mask, float depth, int index)
     {
         var list = new System.Collections.Generic.List<EZCameraSettings>(uiCameras);
-        list.Insert(Mathf.Clamp(index, 0, list.Count), new EZCameraSettings { camera = cam, mask = mask, rayDepth = depth });
+        list.Insert(Mathf.Clamp(index, 0, list.Count), new EZCameraSettings { camera = cam, mask = mask });
         uiCameras = list.ToArray();
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for iTween, written from the game's call, not from the maker's source: MoveTo moves a
-// GameObject's world position to args["position"] over args["time"] seconds of game time (after
-// args["delay"]), eased by args["easetype"] ("bounce"/"easeOutBounce", else linear), then sends
-// args["oncomplete"] by name to args["oncompletetarget"] (or the moved object).
+// GameObject's world position to args["position"] over args["time"] seconds of game time, eased by
+// args["easetype"] ("bounce", else linear), then sends args["oncomplete"] by name to
+// args["oncompletetarget"] (or the moved object).
 using System;
 using System.Collections;
 using UnityEngine;
@@ -17,16 +17,9 @@ public class iTween : MonoBehaviour
         tween.StartCoroutine(tween.Move());
     }
 
-    float Number(string key, float otherwise)
-    {
-        return _args.Contains(key) ? Convert.ToSingle(_args[key]) : otherwise;
-    }
-
     IEnumerator Move()
     {
-        float delay = Number("delay", 0f);
-        if (delay > 0f) yield return new WaitForSeconds(delay);
-        float time = Number("time", 1f);
+        float time = _args.Contains("time") ? Convert.ToSingle(_args["time"]) : 1f;
         string ease = _args["easetype"] as string;
         Vector3 from = transform.position;
         Vector3 to = (Vector3)_args["position"];
@@ -51,7 +44,7 @@ public class iTween : MonoBehaviour
 
     static float Ease(string type, float p)
     {
-        if (type != "bounce" && type != "easeOutBounce") return p;
+        if (type != "bounce") return p;
         const float k = 7.5625f, d = 2.75f;
         if (p < 1f / d) return k * p * p;
         if (p < 2f / d) { p -= 1.5f / d; return k * p * p + 0.75f; }

@@ -1,10 +1,9 @@
 // Stand-in for the game server (the lobby server that the client reaches through the XLO transport). It is not
 // the real server: it keeps one player's state, read from player.json beside this assembly, and computes the
-// reply to each request from the request and that state. Times run on `clock` (seconds; the host may hand in
+// reply to each request from the request and that state. Times run on `clock` (seconds; the host hands in
 // game time).
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -52,7 +51,6 @@ public class GameServer : IServer {
 
 	public readonly State state;
 	readonly Func<double> clock;
-	readonly string folder;
 	readonly DateTime epoch;
 	readonly Random random;
 	double heartAt, freeAt;
@@ -61,15 +59,11 @@ public class GameServer : IServer {
 	uint seq, itemRate, rareRate;
 	bool playing;
 	GameItem offered;
-	int refilled;
 
-	/// <summary>Reads the data file (default: player.json beside this assembly); clock defaults to real seconds.</summary>
-	public GameServer(Func<double> clock = null, string path = null) {
-		var watch = Stopwatch.StartNew();
-		this.clock = clock ?? (() => watch.Elapsed.TotalSeconds);
-		path = Path.GetFullPath(path ?? Path.Combine(AppContext.BaseDirectory, "player.json"));
-		folder = Path.GetDirectoryName(path);
-		state = JsonSerializer.Deserialize<State>(File.ReadAllText(path),
+	/// <summary>Reads the data file, player.json beside this assembly.</summary>
+	public GameServer(Func<double> clock) {
+		this.clock = clock;
+		state = JsonSerializer.Deserialize<State>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json")),
 			new JsonSerializerOptions { IncludeFields = true, ReadCommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
 		var s = state;
 		double now = Now;
@@ -77,7 +71,6 @@ public class GameServer : IServer {
 		heartAt = now + s.heartSec;
 		freeAt = now + s.dailyBonus.freeSec;
 		foreach (var f in s.friends) giveAt[f.userNo] = now + f.giveHPSec;
-		while (s.inventory.Count < 3) s.inventory.Add(0);
 		random = new Random((int)s.userNo);
 	}
 
@@ -106,7 +99,7 @@ public class GameServer : IServer {
 	/// <summary>A file beside the data file as a file:// URL with the revision query the portrait loader reads; the user's
 	/// number makes it that user's own URL (the loader queues downloads by URL).</summary>
 	string Photo(string file, long userNo) {
-		return string.IsNullOrEmpty(file) ? string.Empty : new Uri(Path.Combine(folder, file)).AbsoluteUri + "?r=" + state.photoRev + "&size=s&user=" + userNo;
+		return string.IsNullOrEmpty(file) ? string.Empty : new Uri(Path.Combine(AppContext.BaseDirectory, file)).AbsoluteUri + "?r=" + state.photoRev + "&size=s&user=" + userNo;
 	}
 
 	XXP_LINEPANGPANG_MyInfo MyInfo() {
@@ -147,8 +140,8 @@ public class GameServer : IServer {
 	}
 
 	/// <summary>Creates the server and has the transport reach it at the settings' lobby server address.</summary>
-	public static GameServer Start(Func<double> clock = null, string path = null) {
-		var server = new GameServer(clock, path);
+	public static GameServer Start(Func<double> clock) {
+		var server = new GameServer(clock);
 		XLO.Client.XLO.Listen(Platform.Settings.server, server);
 		return server;
 	}
@@ -173,7 +166,13 @@ public class GameServer : IServer {
 
 	public byte[][] Relay(ulong userNo, uint lobbyId, byte[] message) { return Save(Handle(Load(message))); }
 
-	public byte[][] Deliver(ulong userNo, string itemCode, ulong recipient) { return Save(Deliver(itemCode, recipient)); }
+	/// <summary>A paid ruby product delivered: the rubies go to the player, or nowhere here when they are a gift to a friend.</summary>
+	public byte[][] Deliver(ulong userNo, string itemCode, ulong recipient) {
+		var p = state.cashShop.Find(c => c.itemCode == itemCode);
+		if (p == null || recipient != 0) return new byte[0][];
+		state.cash = Math.Min(MaxCash, state.cash + p.count + p.bonus);
+		return Save(One(new XXP_LINEPANGPANG_BuyCashItemInShopToC { cash = state.cash, buyCount = p.count + p.bonus }));
+	}
 
 	public LobbyUser[] FriendList(ulong userNo, int offset, int count) {
 		return state.friends.Skip(offset).Take(count).Select(f => new LobbyUser { userNo = (ulong)f.userNo, id = f.userNo.ToString(), nick = f.nick,
@@ -210,18 +209,10 @@ public class GameServer : IServer {
 		return r.ToArray();
 	}
 
-	/// <summary>A paid ruby product delivered: the rubies go to the player, or nowhere here when they are a gift to a friend.</summary>
-	public IMessage[] Deliver(string itemCode, ulong recipient) {
-		var p = state.cashShop.Find(c => c.itemCode == itemCode);
-		if (p == null || recipient != 0) return new IMessage[0];
-		state.cash = Math.Min(MaxCash, state.cash + p.count + p.bonus);
-		return new IMessage[] { new XXP_LINEPANGPANG_BuyCashItemInShopToC { cash = state.cash, buyCount = p.count + p.bonus } };
-	}
-
 	/// <summary>The replies to one relayed request (none for a request the game expects no answer to).</summary>
 	public IMessage[] Handle(IMessage request) {
 		var s = state;
-		refilled = Refill();
+		int refilled = Refill();
 		switch (request) {
 		case XXP_LINEPANGPANG_FriendRankingToS _: {
 			var r = new List<IMessage> { new XXP_LINEPANGPANG_FriendRankingToC { friendRankingList = Ranking(false), remainInitSec = ResetSec() },

@@ -113,11 +113,11 @@ namespace Host
                 Clip(s.gameObject, 1f);
                 s.gameObject.active = false;
             }
-            control._pauseButton = Button("Pause", game, control, "Pause");
+            control._pauseButton = Ctl<UIButton>("Pause", game, control, "Pause");
             control._pause = Obj("PauseMenu", game);
-            Button("Resume", control._pause, control, "Resume");
-            Button("Quit", control._pause, control, "Quit");
-            control._restartButton = Button("Restart", control._pause, control, "Restart");
+            Ctl<UIButton>("Resume", control._pause, control, "Resume");
+            Ctl<UIButton>("Quit", control._pause, control, "Quit");
+            control._restartButton = Ctl<UIButton>("Restart", control._pause, control, "Restart");
             control._pause.active = false;
 
             scoreboard._stage = stage;

@@ -29,7 +29,7 @@ namespace Host
             var ui = Obj("UI Manager").AddComponent<LPUIManager>();
             ui._fontAssets = new[] { new TextAsset(new byte[0]), new TextAsset(new byte[0]) };
             ui._fontMaterials = new[] { new Material(), new Material() };
-            LevelScene.Framework();
+            LevelScene.Framework().controller._clientVersion = typeof(Caramel).Assembly.GetName().Version.ToString(3);   // the build's version
             var game = LevelScene.Game(camera, Obj("Scoreboard")).gameObject;
             // The game root goes inactive at once, as the scene's initializer does: its Starts (the
             // pools' filling) wait for the first switch to the game.
@@ -139,7 +139,6 @@ namespace Host
             st._effectVolume = Add<UISlider>("Effect", settings);
             st._clientVersion = Label("ClientVersion", settings);
             st._clientVersion.globalization = new string[0];   // the game's text, set at the board's start
-            Caramel.instance.controller._clientVersion = typeof(Caramel).Assembly.GetName().Version.ToString(3);   // the build's version
             st._sno = Text("UserNumber", settings);
             Buttons(settings, st, "Commerce", "Cs", "Help", "HowToPlay", "Notice", "UserNo", "Policy");
             Buttons(settings, lc, "Close:OnCloseSettingButtonClicked");
@@ -193,15 +192,6 @@ namespace Host
         }
 
         // ---- helpers -----------------------------------------------------------------------------
-
-        /// <summary>A control whose tap calls target's method.</summary>
-        static T Ctl<T>(string name, GameObject parent, MonoBehaviour target, string method) where T : AutoSpriteControlBase
-        {
-            var c = Add<T>(name, parent);
-            c.scriptWithMethodToInvoke = target;
-            c.methodToInvoke = method;
-            return c;
-        }
 
         /// <summary>Buttons by name: "Name" calls On{Name}ButtonClicked, "Name:Method" calls Method.</summary>
         static void Buttons(GameObject parent, MonoBehaviour target, params string[] specs)

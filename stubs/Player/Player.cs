@@ -75,13 +75,13 @@ namespace Host
             return t;
         }
 
-        /// <summary>A button whose tap calls target's method (its scene wiring).</summary>
-        public static UIButton Button(string name, GameObject parent, MonoBehaviour target, string method)
+        /// <summary>A control whose tap calls target's method (its scene wiring).</summary>
+        public static T Ctl<T>(string name, GameObject parent, MonoBehaviour target, string method) where T : AutoSpriteControlBase
         {
-            var b = Add<UIButton>(name, parent);
-            b.scriptWithMethodToInvoke = target;
-            b.methodToInvoke = method;
-            return b;
+            var c = Add<T>(name, parent);
+            c.scriptWithMethodToInvoke = target;
+            c.methodToInvoke = method;
+            return c;
         }
 
         /// <summary>An Animation whose default clip lasts that long.</summary>
@@ -98,16 +98,14 @@ namespace Host
     {
         /// <summary>The game's log lines, in order.</summary>
         public readonly List<string> log = new List<string>();
-        public TextWriter output, error;
-        public string scene { get; private set; }
+        public TextWriter output;
 
         /// <summary>The client controller's log level (CaramelController._logLevel): env LOG_LEVEL, else 0.</summary>
         public static int logLevel = int.TryParse(Environment.GetEnvironmentVariable("LOG_LEVEL"), out var l) ? l : 0;
 
-        public Player(TextWriter output = null, TextWriter error = null)
+        public Player(TextWriter output = null)
         {
             this.output = output ?? Console.Out;
-            this.error = error ?? Console.Error;
         }
 
         /// <summary>A fresh engine with the scene built and its first frame run.</summary>
@@ -125,7 +123,6 @@ namespace Host
             Runtime.Reset();
             Runtime.log = Log;
             Application.SetLevelName(scene);
-            this.scene = scene;
             ((SceneBuilder)Activator.CreateInstance(type)).Build(this);
             foreach (var root in Runtime.roots.ToArray()) Placeholders.Fill(root);
             Frame();
@@ -155,12 +152,12 @@ namespace Host
                     case "wait": Wait(F(a, 1)); break;
                     case "show": output.Write(Show()); output.Flush(); break;
                     case "quit": return false;
-                    default: error.WriteLine("unknown command: " + a[0]); break;
+                    default: Console.Error.WriteLine("unknown command: " + a[0]); break;
                 }
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
             {
-                error.WriteLine("bad command: " + line.Trim() + " (" + e.Message + ")");
+                Console.Error.WriteLine("bad command: " + line.Trim() + " (" + e.Message + ")");
             }
             return true;
         }
@@ -169,10 +166,8 @@ namespace Host
 
         public void Frame() { Runtime.Frame(); }
 
-        public void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
-
         /// <summary>Runs frames for that much game time.</summary>
-        public void Wait(float seconds) { Frames((int)Math.Round(seconds / Runtime.step)); }
+        public void Wait(float seconds) { for (int n = (int)Math.Round(seconds / Runtime.step); n > 0; n--) Frame(); }
 
         /// <summary>Runs frames until the condition holds (true) or that much game time passed (false).</summary>
         public bool Until(Func<bool> condition, float seconds)
@@ -195,7 +190,7 @@ namespace Host
                 bool ok;
                 try { ok = c.Tap(); }
                 catch (Exception e) { Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); ok = true; }
-                if (!ok) error.WriteLine("cannot tap " + what);
+                if (!ok) Console.Error.WriteLine("cannot tap " + what);
                 Frame();
                 return ok;
             }
@@ -205,7 +200,7 @@ namespace Host
                 Frame();
                 return true;
             }
-            error.WriteLine("no control " + what);
+            Console.Error.WriteLine("no control " + what);
             return false;
         }
 
@@ -237,7 +232,7 @@ namespace Host
         public bool Slide(string what, float value)
         {
             var s = Control(what) as UISlider;
-            if (s == null) { error.WriteLine("no slider " + what); return false; }
+            if (s == null) { Console.Error.WriteLine("no slider " + what); return false; }
             s.Value = value;
             Frame();
             return true;
@@ -272,12 +267,10 @@ namespace Host
             return s;
         }
 
-        /// <summary>A live object by path ("/a/b", or "a/b" below any object named a) or name.</summary>
-        public GameObject Find(string path) { return GameObject.Find(path); }
-
+        /// <summary>The component on the live object with that path ("/a/b", or "a/b" below any object named a) or name.</summary>
         public T Get<T>(string path) where T : Component
         {
-            var g = Find(path);
+            var g = GameObject.Find(path);
             return g ? g.GetComponent<T>() : null;
         }
 

@@ -19,12 +19,12 @@ namespace Host
             for (int i = 0; i < tip._tipPage.Length; i++) tip._tipPage[i] = SceneBuilder.Obj("Page" + i, root);
             SceneBuilder.Sprite("Jewel", tip._tipPage[3], SceneBuilder.Anim("Hyper3", 7, 7, -1));
             tip._pageBtn = new[] {
-                SceneBuilder.Button("Prev", root, tip, "OnPrevButtonClicked").gameObject,
-                SceneBuilder.Button("Next", root, tip, "OnNextButtonClicked").gameObject,
+                SceneBuilder.Ctl<UIButton>("Prev", root, tip, "OnPrevButtonClicked").gameObject,
+                SceneBuilder.Ctl<UIButton>("Next", root, tip, "OnNextButtonClicked").gameObject,
             };
             tip._page = SceneBuilder.Text("Number", root);
-            tip._closeBtn = SceneBuilder.Button("Close", root, tip, "OnCloseButtonClicked").gameObject;
-            tip._tutorialOkBtn = SceneBuilder.Button("OK", root, tip, "OnTutorialOKButtonClicked").gameObject;
+            tip._closeBtn = SceneBuilder.Ctl<UIButton>("Close", root, tip, "OnCloseButtonClicked").gameObject;
+            tip._tutorialOkBtn = SceneBuilder.Ctl<UIButton>("OK", root, tip, "OnTutorialOKButtonClicked").gameObject;
             return root;
         }
     }

@@ -19,7 +19,6 @@
 // Texture2D.LoadImage reads the width and height from a PNG or JPEG header; other data gives false
 // and an 8x8 texture. Blank placeholder textures are 8x8.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 
@@ -91,10 +90,9 @@ namespace UnityEngine
         Dictionary<string, float> _floats = new Dictionary<string, float>();
         Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
         Color _color = Color.white;
-        Shader _shader;
 
         public Material() { }
-        public Material(Shader shader) { _shader = shader; }
+        public Material(Shader shader) { }
 
         public Color color { get { return _color; } set { _color = value; } }
 
@@ -133,9 +131,6 @@ namespace UnityEngine
     {
         Material _shared;
         [NonSerialized] Material _own;
-        bool _enabled = true;
-
-        public bool enabled { get { return _enabled; } set { _enabled = value; } }
 
         public Material sharedMaterial { get { return _shared; } set { _shared = value; _own = null; } }
 
@@ -144,7 +139,7 @@ namespace UnityEngine
         {
             get
             {
-                if (_own == null || (object)_own != _shared)
+                if (_own == null)
                 {
                     _own = _shared != null ? (Material)Instantiate(_shared) : new Material { name = "Default-Material" };
                     _shared = _own;
@@ -162,8 +157,7 @@ namespace UnityEngine
 
     public class ParticleEmitter : Component
     {
-        bool _emit = true;
-        public bool emit { get { return _emit; } set { _emit = value; } }
+        public bool emit { set { } }
         public void ClearParticles() { }
     }
 
@@ -187,7 +181,7 @@ namespace UnityEngine
         public AnimationClip clip { get { return _clip; } internal set { _clip = value; } }
     }
 
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
         AnimationClip _clip;
         WrapMode _wrapMode;
@@ -261,8 +255,6 @@ namespace UnityEngine
             }
         }
 
-        public IEnumerator GetEnumerator() { return _states.GetEnumerator(); }
-
         /// As in Unity (playAutomatically), the default clip plays when the object becomes live.
         internal override void Live(bool live)
         {
@@ -281,13 +273,13 @@ namespace UnityEngine
     {
         AudioClip _clip;
         float _volume = 1;
-        bool _mute, _loop, _playOnAwake = true;
+        bool _loop, _playOnAwake = true;
         [NonSerialized] bool _playing;
         [NonSerialized] double _start;
 
         public AudioClip clip { get { return _clip; } set { _clip = value; } }
         public float volume { get { return _volume; } set { _volume = Mathf.Clamp01(value); } }
-        public bool mute { get { return _mute; } set { _mute = value; } }
+        public bool mute { set { } }
         public bool loop { get { return _loop; } set { _loop = value; } }
         public bool playOnAwake { get { return _playOnAwake; } set { _playOnAwake = value; } }
 
@@ -339,9 +331,7 @@ namespace UnityEngine
 
         internal AssetBundle(string url, byte[] bytes)
         {
-            var file = url;
-            int q = file.IndexOf('?');
-            if (q >= 0) file = file.Substring(0, q);
+            var file = url.Split('?')[0];
             file = file.Substring(file.LastIndexOf('/') + 1);
             name = file;
             if (!mains.TryGetValue(file, out _main))

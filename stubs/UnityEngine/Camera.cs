@@ -7,7 +7,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Nothing = 4 }
+    public enum CameraClearFlags { SolidColor = 2, Nothing = 4 }
 
     public static class Screen
     {
@@ -19,18 +19,16 @@ namespace UnityEngine
     {
         int _cullingMask = -1;
         Rect _rect = new Rect(0, 0, 1, 1);
-        float _depth, _orthographicSize = 5;
-        bool _orthographic;
-        CameraClearFlags _clearFlags = CameraClearFlags.Skybox;
-        Color _backgroundColor = new Color(0.19f, 0.30f, 0.47f, 0);
+        float _orthographicSize = 5;
 
         public int cullingMask { get { return _cullingMask; } set { _cullingMask = value; } }
         public Rect rect { get { return _rect; } set { _rect = value; } }
-        public float depth { get { return _depth; } set { _depth = value; } }
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
-        public bool isOrthoGraphic { get { return _orthographic; } set { _orthographic = value; } }
-        public CameraClearFlags clearFlags { get { return _clearFlags; } set { _clearFlags = value; } }
-        public Color backgroundColor { get { return _backgroundColor; } set { _backgroundColor = value; } }
+        // Nothing is drawn, so the drawing order, projection and clearing are not kept.
+        public float depth { set { } }
+        public bool isOrthoGraphic { set { } }
+        public CameraClearFlags clearFlags { set { } }
+        public Color backgroundColor { set { } }
 
         public static Camera main
         {

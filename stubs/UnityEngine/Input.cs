@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (written from the game's calls): input and the immediate-mode GUI.
 // Host API:
 //   Input.SetTouches(params Touch[] touches)   the touches the game reads from now on (none: no args)
-//   Input.SetMouse(Vector3 position, bool down) the mouse position and whether button 0 is held
 //   new Touch(Vector2 position, TouchPhase phase, int tapCount)
 //   GUI.Click(string text)        the next frame's OnGUI passes start with a click event in which
 //                                 GUI.Button with that text returns true
@@ -35,18 +34,15 @@ namespace UnityEngine
     public static class Input
     {
         static Touch[] _touches = new Touch[0];
-        static Vector3 _mouse;
-        static bool _down;
 
         public static void SetTouches(params Touch[] touches) { _touches = touches ?? new Touch[0]; }
-
-        public static void SetMouse(Vector3 position, bool down) { _mouse = position; _down = down; }
 
         public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
         public static int touchCount { get { return _touches.Length; } }
         public static Touch GetTouch(int index) { return _touches[index]; }
-        public static Vector3 mousePosition { get { return _mouse; } }
-        public static bool GetMouseButton(int button) { return button == 0 && _down; }
+        /// The host feeds touches only: the mouse stays still at the corner, its buttons up.
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static bool GetMouseButton(int button) { return false; }
     }
 
     public enum KeyCode
@@ -79,7 +75,8 @@ namespace UnityEngine
         public static readonly List<string> drawn = new List<string>();
         public static readonly List<string> buttons = new List<string>();
 
-        public static Color color { get; set; } = Color.white;
+        /// Nothing is drawn, so the colour is not kept.
+        public static Color color { set { } }
 
         public static void Click(string text) { events.Add(new Event(EventType.MouseUp, KeyCode.None) { click = text }); }
 
@@ -123,7 +120,6 @@ namespace UnityEngine
         {
             events.Clear(); drawn.Clear(); buttons.Clear();
             current = null;
-            color = Color.white;
         }
     }
 }

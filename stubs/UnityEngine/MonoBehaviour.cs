@@ -1,10 +1,11 @@
 // Stand-in for the Unity engine (written from the game's calls): behaviours, coroutines and invokes.
 // StartCoroutine runs the routine at once up to its first yield; it then resumes in the coroutine
-// phase of a later frame (after Update, before LateUpdate): `null` or any other value on the next
-// frame, WaitForSeconds after that much game time, a WWW or AsyncOperation when done, a Coroutine
-// when that one has ended. Coroutines end when their behaviour's object stops being live or is
-// destroyed (not when the behaviour is only disabled). Invoke/InvokeRepeating call a method by name
-// (any access level) after game time, also on inactive objects, until cancelled or destroyed.
+// phase of a later frame (after Update, before LateUpdate): `null` or any other value (such as an
+// AsyncOperation, which is done at once) on the next frame, WaitForSeconds after that much game
+// time, a WWW when done, a Coroutine when that one has ended. Coroutines end when their behaviour's
+// object stops being live or is destroyed (not when the behaviour is only disabled).
+// Invoke/InvokeRepeating call a method by name (any access level) after game time, also on
+// inactive objects, until cancelled or destroyed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,7 +62,6 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal string name;
         internal object wait;
@@ -90,7 +90,6 @@ namespace UnityEngine
                 {
                     case WaitForSeconds _: return Runtime.time >= resumeAt - 1e-6;
                     case WWW w: return w.isDone;
-                    case AsyncOperation a: return a.isDone;
                     case Coroutine c: return c.done;
                     default: return true;
                 }
@@ -98,11 +97,7 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        internal bool done = true;
-        public bool isDone { get { return done; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     internal static class Scheduler
     {
@@ -135,7 +130,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, name = name };
+            var c = new Coroutine { routine = routine, name = name };
             (owner.routines ?? (owner.routines = new List<Coroutine>())).Add(c);
             coroutines.Add(c);
             c.Step();

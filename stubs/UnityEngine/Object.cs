@@ -89,8 +89,6 @@ namespace UnityEngine
         [NonSerialized] Transform _transform;
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true) { }
 
         internal GameObject(string name, bool root)
@@ -160,12 +158,6 @@ namespace UnityEngine
         {
             foreach (var c in components) if (c is T t && !c.destroyed) return t;
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -244,9 +236,7 @@ namespace UnityEngine
         public override string name { get { return go.name; } set { go.name = value; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 
         /// Told when the object becomes live or stops being live (engine components only).
         internal virtual void Live(bool live) { }
@@ -284,7 +274,6 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
         Vector3 _localPosition;
         Vector3 _localScale = Vector3.one;
-        Quaternion _rotation = Quaternion.identity;
 
         public Transform parent
         {
@@ -320,7 +309,8 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-        public Quaternion rotation { get { return _rotation; } set { _rotation = value; } }
+        /// Rotation is not applied anywhere, so it is not kept.
+        public Quaternion rotation { set { } }
 
         /// World position: the parent's position plus the local position scaled by the parent's scale.
         public Vector3 position
@@ -383,13 +373,7 @@ namespace UnityEngine
             foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
             copy.name = src.name + "(Clone)";
             copy.transform.localPosition = src.transform.position;
-            copy.transform.rotation = src.transform.rotation;
             Runtime.rootList.Add(copy);
-            foreach (var p in pairs)
-            {
-                if (p.Value is MonoBehaviour m) Runtime.Register(m);
-                else if (p.Value is Camera cam) Runtime.cameras.Add(cam);
-            }
             Runtime.Sync(copy);
             return copy;
         }
@@ -408,8 +392,7 @@ namespace UnityEngine
                 else
                 {
                     n = (Component)Activator.CreateInstance(c.GetType(), true);
-                    n.go = g;
-                    g.components.Add(n);
+                    g.Attach(n);
                 }
                 map[c] = n;
                 pairs.Add(new KeyValuePair<Component, Component>(c, n));

@@ -89,7 +89,7 @@ namespace UnityEngine
             startQueue.Clear(); startSpare.Clear(); Scheduler.Clear(); exceptions.Clear();
             running = false;
             Resources.assets.Clear(); Resources.placeholders.Clear(); AssetBundle.mains.Clear();
-            Input.SetTouches(); Input.SetMouse(Vector3.zero, false);
+            Input.SetTouches();
             GUI.Clear();
             PlayerPrefs.Unload();
             time = 0; frame = 0;
@@ -317,9 +317,7 @@ namespace UnityEngine
         {
             var m = Find(t, name, 0);
             if (m == null) return null;
-            var g = (m.ReturnType == typeof(void) ? bindVoid : bindValue);
-            if (m.ReturnType != typeof(void)) g = g.MakeGenericMethod(m.DeclaringType, m.ReturnType);
-            else g = g.MakeGenericMethod(m.DeclaringType);
+            var g = m.ReturnType == typeof(void) ? bindVoid.MakeGenericMethod(m.DeclaringType) : bindValue.MakeGenericMethod(m.DeclaringType, m.ReturnType);
             return (Func<MonoBehaviour, object>)g.Invoke(null, new object[] { m });
         }
 

@@ -35,10 +35,7 @@ namespace UnityEngine
             if (cached != null) Finish(cached, null);
             else if (url.StartsWith("file://"))
             {
-                var path = url.Substring(7);
-                int q = path.IndexOf('?');
-                if (q >= 0) path = path.Substring(0, q);
-                path = Uri.UnescapeDataString(path);
+                var path = Uri.UnescapeDataString(url.Substring(7).Split('?')[0]);
                 try { Finish(File.ReadAllBytes(path), null); }
                 catch (Exception e) { Finish(null, "Couldn't open file " + path + ": " + e.Message); }
             }

@@ -28,7 +28,7 @@ namespace XLO.Client
 
     /// <summary>A user as the service describes one. Gender 1 is male, 2 female; extras are
     /// member-info messages (bytes), such as the lobby member info or the friend info.</summary>
-    public class LobbyUser : ILobbyUser, IRoomUser
+    public class LobbyUser : ILobbyUser
     {
         public ulong userNo;
         public string id = string.Empty;
