@@ -83,7 +83,7 @@ public class CaramelController : MonoBehaviour {
 
   void OnConnect(LobbyUser user) {
     caramel.RemoveFlavor("Logging.In");
-    if (null != user) { caramel.user.SetInfo((ILobbyUser)user); }
+    if (null != user) { caramel.user.SetInfo(user); }
     else if (caramel.noError) { Fail(Caramel.Error.Refused); }
     if (!caramel.noError) {
       CaramelBehaviour.ShowRetryConnectQuestion();
@@ -165,7 +165,7 @@ public class CaramelController : MonoBehaviour {
     Lobby lobby = caramel.lobbies[lobbyId];
     if (null == lobby) { caramel.lobbies[lobbyId] = lobby = new Lobby(lobbyId); }
     foreach (IMessage msg in Load(extras)) { lobby._extras[msg.GetID()] = msg; }
-    caramel.user.SetInfo((ILobbyUser)member);
+    caramel.user.SetInfo(member);
     caramel.user.SetExtras(Load(member.extras));
     caramel.joinedLobby = lobby;
     CaramelBehaviour.waiting = false;
@@ -217,7 +217,7 @@ public class CaramelController : MonoBehaviour {
   void OnFriendList(LobbyUser[] friends) {
     foreach (LobbyUser friend in friends) {
       User user = caramel.UserWith(friend.userNo);
-      user.SetInfo((ILobbyUser)friend);
+      user.SetInfo(friend);
       user.SetExtras(Load(friend.extras));
     }
     caramel.RemoveFlavor("Listing.Friend");
