@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Collections.Generic;
 using XDR;
-using Translator = XDR.Translator;
 
 /// <summary>
 /// Reply carrying an error code and a list of mails. GetLength, Save and Load must cover the same
