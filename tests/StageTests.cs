@@ -162,10 +162,23 @@ public class StageTests
         var pair = Jewel.board.Cast<Jewel>().Where(Flashing).ToArray();
         Assert.True(pair[0].IsAdjacent(pair[1]) && pair[0].HitTest(pair[1]));
 
-        Level.Board();
+        // The drag clears column 0's top three; the refill takes the pattern's colours, so Fall finds no
+        // move, gives up, and its watchdog refreshes the board once it lands, well before an idle hint.
+        Level.Board((0, 0, 2), (0, 1, 2), (1, 2, 2), (0, 2, 5));
+        Level.stage._scribe = new PatternScribe();
+        p.Drag(1, 2, 0, 2);
+        Assert.True(p.Until(() => Level.stage.freeJewels.Count == 0 && Level.Settled(), 2));
         Assert.DoesNotContain(Jewel.board.Cast<Jewel>(), j => j.movable);
-        Assert.True(p.Until(() => Jewel.board.Cast<Jewel>().Any(j => j.movable), 5));
+        Assert.True(p.Until(() => Jewel.board.Cast<Jewel>().Any(j => j.movable), 1.5f));
         Level.NoFault();
+    }
+
+    /// <summary>Refills with the colours of Level.Board's pattern until its first refill is written.</summary>
+    class PatternScribe : Stage.Scribe
+    {
+        bool _written;
+        public override void Read(Jewel j) { if (_written) base.Read(j); else j.category = (Jewel.Category)((j.x + 2 * j.y) % 7); }
+        public override void Write(Stage s) { base.Write(s); _written = true; }
     }
 
     [Fact]

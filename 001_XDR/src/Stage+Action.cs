@@ -519,6 +519,7 @@ public partial class Stage {
           if (s.movable) { // In this case, the jewel order would not be modified
             break;
           } else if (20 < groupCount) {
+            s.AddLast(new PitfallWatchDog());
             break;
           }
         }

@@ -312,6 +312,7 @@ public partial class Stage : CaramelBehaviour
       // with a run or with no move.
       if (Time.realtimeSinceStartup - started > 5.0f) {
         Logger.LogError("unable to prepare the board in time.");
+        AddLast(new PitfallWatchDog());
         break;
       }
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Skills
 {
-	//Flashes up to "hints" swappable pairs; a settled board with no move is refreshed instead
+	//Flashes up to "hints" swappable pairs
 	public class Hint : RandomSelector, Stage.IReaction
 	{
 		int _hints;
@@ -16,15 +16,10 @@ namespace Skills
 		{
 			List<Jewel.Direction> dirs = new List<Jewel.Direction>(4);
 			int shown = 0;
-			bool settled = true;
 			while (shown < _hints && hasMoreJewels)
 			{
 				Jewel j = Select();
-				if (!j || !j.landed)
-				{
-					settled = false;
-					continue;
-				}
+				if (!j || !j.landed) continue;
 				dirs.Clear();
 				if (!j.GetValidDirection(dirs)) continue;
 				j.flash.Load();
@@ -32,7 +27,6 @@ namespace Skills
 				++shown;
 			}
 			if (0 < shown) Speaker.instance.Play(SoundTags.Hint);
-			else if (settled) s.Refresh();
 			s.Remove(this);
 		}
 	}
@@ -47,13 +41,14 @@ namespace Skills
 			{
 				if (j && j.equipped == Equipment.None) plain.Add(j);
 			}
-			// Up to 20 rerolls, as Fall allows; the last one stays even without a move.
+			// Up to 20 rerolls, as Fall allows; the last one stays even without a move, for the watchdog.
 			for (int retries = 0; retries < 20; ++retries)
 			{
 				foreach (Jewel j in plain) s._scribe.Read(j);
 				if (0 < s.matchCount && !plain.Exists(k => k.HitVertically() || k.HitHorizontally())) break;
 			}
 			foreach (Jewel j in plain) j.Normalize();
+			if (s.matchCount == 0) s.AddLast(new Stage.PitfallWatchDog());
 			Speaker.instance.Play(SoundTags.Refresh);
 			s.Remove(this);
 			s.AddFirst(new Stage.RotateAll());
