@@ -111,8 +111,13 @@ public class LobbyExtrasTests
         p.Tap("NoticePopup/Close");
         Assert.Null(Player.Control("NoticePopup/Close"));
 
-        // the next join skips the hidden one; a round that levels up and makes the fifth play
-        p = LobbyRun.LogIn(s => { notices(s); s.exp = 599; });
+        // the next join skips the hidden one; a round that levels up, makes the fifth play and brings an event reward
+        p = LobbyRun.LogIn(s => {
+            notices(s);
+            s.exp = 599;
+            s.eventReward = new GameServer.Reward { type = 0, cash = 2, message = "After the round", afterRound = true };
+        });
+        Assert.False(lc._eventPopup.gameObject.active);
         Assert.Equal("Welcome back!", p.Text("/Lobby/Main/NoticePopup/List/NoticeItem(Clone)/Message"));
         p.Tap("NoticePopup/Close");
         p.Play();
@@ -124,6 +129,8 @@ public class LobbyExtrasTests
         Assert.Equal(3, lc._hearts.count);
         p.Tap("RewardPopup/Confirm");
         Assert.False(lc._rewardPopup.gameObject.active);
+        Assert.True(p.Until(() => lc._eventPopup.gameObject.active, 3));   // once the result board has landed
+        Assert.Equal("After the round", p.Text("/Lobby/Main/EventPopup/Message"));
         Level.NoFault();
     }
 

@@ -11,10 +11,10 @@ public class ShopMailTests
     [Fact]
     public void J13_Mailbox_AcceptAndSendBack_SendOnRequest_AcceptAll_ThenEmpty()
     {
-        var p = LogIn();
+        var p = LogIn(s => s.mail.Add(new GameServer.Mail { mailID = 4, type = 1, from = 200003 }));
         var m = lc._messages;
         p.Tap("/Lobby/Main/Message");
-        Assert.True(p.Until(() => m._messageList.Count == 3, 1));
+        Assert.True(p.Until(() => m._messageList.Count == 4, 1));
         Assert.Equal("Moon" + Desc("RequestHeart"), (m._messageList.GetItem(1) as MsgListItem)._mailDesc.Text);
         p.Tap("AcceptMail(Clone)/Accept");
         Assert.True(p.Until(() => p.Dialog() == Desc("SuccessUseHPRequest"), 1));
@@ -25,8 +25,8 @@ public class ShopMailTests
 
         p.Tap("SendMail(Clone)/Send");
         Assert.True(p.Until(() => p.Dialog() == Desc("SuccessGiveHPRequest"), 1));
-        Assert.Equal(1, m._messageList.Count);
-        Assert.Equal("1", m._unreadCount.Text);
+        Assert.Equal(2, m._messageList.Count);
+        Assert.Equal("2", m._unreadCount.Text);
         p.Tap("Okay");
         p.Tap("AcceptAll");
         Assert.Equal(Desc("AllAccepted"), p.Dialog());
@@ -40,6 +40,19 @@ public class ShopMailTests
         Assert.True(p.Until(() => !m._loading.active, 1));
         Assert.False(m._noMessages.IsHidden());
         Assert.Null(Player.Control("AcceptAll"));
+        Level.NoFault();
+    }
+
+    [Fact]
+    public void J13_AcceptAllAtTheHeartCapIsRefusedAndKeepsTheMail()
+    {
+        var p = LogIn(s => s.hp = 999);
+        p.Tap("/Lobby/Main/Message");
+        Assert.True(p.Until(() => lc._messages._messageList.Count == 3, 1));
+        p.Tap("AcceptAll");
+        Assert.True(p.Until(() => p.Dialog() == Desc("RequestFail"), 1));
+        Assert.Equal(3, lc._messages._messageList.Count);
+        Assert.Equal(3, data.mail.Count);
         Level.NoFault();
     }
 

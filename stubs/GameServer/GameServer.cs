@@ -14,7 +14,7 @@ public class GameServer : IServer {
 	public class Friend { public long userNo; public string nick, photo; public uint score, bestScore, lastScore; public double giveHPSec; public bool plays; }
 	public class Mail { public long mailID, from; public sbyte type; public uint cash; }
 	public class Notice { public long seq; public int type; public string title, content, url; }
-	public class Reward { public int type; public ushort hp; public uint cash; public List<ushort> inventory; public string message; }
+	public class Reward { public int type; public ushort hp; public uint cash; public List<ushort> inventory; public string message; public bool afterRound; }
 	public class Bonus { public byte level; public uint price; public double freeSec, interval; public int maxItems; public bool atLogin; }
 	public class PlayReward { public uint playCount; public ushort hp; public uint cash; public string desc; }
 	public class CashProduct { public byte shop; public string itemCode, usd; public uint count, bonus, jpy; }
@@ -186,14 +186,7 @@ public class GameServer : IServer {
 		Refill();
 		var shop = extras.OfType<XXP_LINEPANGPANG_CashShopIDToS>().Select(m => m.cashShopID).FirstOrDefault();
 		var r = new List<IMessage>();
-		if (s.eventReward != null) {
-			var e = s.eventReward;
-			s.eventReward = null;
-			AddHearts(e.hp);
-			s.cash = Math.Min(MaxCash, s.cash + e.cash);
-			for (int i = 0; e.inventory != null && i < e.inventory.Count && i < s.inventory.Count; i++) s.inventory[i] += e.inventory[i];
-			r.Add(new XXP_LINEPANGPANG_V2_EventRewardNotiToC { type = e.type, hp = (ushort)s.hp, cash = s.cash, inventory = new List<ushort>(s.inventory), message = e.message });
-		}
+		if (s.eventReward != null && !s.eventReward.afterRound) r.Add(EventReward());
 		r.Add(new XXP_LINEPANGPANG_V2_MainUIToC { myInfo = MyInfo() });
 		r.Add(new XXP_LINEPANGPANG_CashShopToC { saleCashItemList = s.cashShop.Where(p => p.shop == shop).Select(p => new XXP_LINEPANGPANG_CashItemInfo {
 			itemCode = p.itemCode, count = p.count, bonusCount = p.bonus, priceJPY = p.jpy, priceUSD = p.usd }).ToList() });
@@ -207,6 +200,17 @@ public class GameServer : IServer {
 			(n, i) => new XXP_LINEPANGPANG_V3_NoticeInfo { llNoticeSeq = n.seq, nOrders = i, nNoticeType = n.type, strTitle = n.title, strContent = n.content, strUrl = n.url ?? "" })) });
 		if (s.dailyBonus.atLogin && s.level >= s.dailyBonus.level && FreeSec == 0) r.Add(new XXP_LINEPANGPANG_V2_DailyBonusInfoLoginToC { remainFreeSec = 0 });
 		return r.ToArray();
+	}
+
+	/// <summary>Grants the data file's event reward once and tells the client the new totals.</summary>
+	IMessage EventReward() {
+		var s = state;
+		var e = s.eventReward;
+		s.eventReward = null;
+		AddHearts(e.hp);
+		s.cash = Math.Min(MaxCash, s.cash + e.cash);
+		for (int i = 0; e.inventory != null && i < e.inventory.Count && i < s.inventory.Count; i++) s.inventory[i] += e.inventory[i];
+		return new XXP_LINEPANGPANG_V2_EventRewardNotiToC { type = e.type, hp = (ushort)s.hp, cash = s.cash, inventory = new List<ushort>(s.inventory), message = e.message };
 	}
 
 	/// <summary>The replies to one relayed request (none for a request the game expects no answer to).</summary>
@@ -273,16 +277,19 @@ public class GameServer : IServer {
 			return One(new XXP_LINEPANGPANG_GiveHPInMailBoxToC_2 { errCode = e, mailIndex = m.mailIndex, newMailCount = (uint)s.mail.Count, hp = (ushort)s.hp });
 		}
 		case PangYa_LINEPANGPANG_V3.PangYa_LINEPANGPANG_AcceptAllMailToS _: {
-			int n = s.mail.RemoveAll(x => x.type != 1);
-			AddHearts(Math.Min(n, MaxHP - s.hp));
-			return One(new XXP_LINEPANGPANG_AcceptAllMailToC { hp = (ushort)s.hp });
+			// All or nothing, as the client clears every row: heart requests are answered, hearts taken up to the cap.
+			int n = s.mail.Count(x => x.type != 1);
+			int e = n > 0 && s.hp + n > MaxHP ? E("ERR_EXCEED_MAX_HPCOUNT") : 0;
+			if (e == 0) { s.mail.Clear(); AddHearts(n); }
+			return One(new XXP_LINEPANGPANG_AcceptAllMailToC { errCode = e, hp = (ushort)s.hp });
 		}
 		case XXP_LINEPANGPANG_V2_CashMailListToS _:
 			return One(new XXP_LINEPANGPANG_V2_CashMailListToC { mailList = s.rubyGifts.Select(g => new XXP_LINEPANGPANG_V2_CashMailInfo {
 				mailID = g.mailID, friendUserNo = g.from, friendNick = F(g.from)?.nick ?? "", photoURL = Photo(F(g.from)?.photo, g.from), cash = g.cash }).ToList() });
 		case XXP_LINEPANGPANG_V2_AcceptCashInCashMailBoxToS m: {
 			var gift = s.rubyGifts.Find(g => g.mailID == m.mailID);
-			if (gift != null && s.cash + gift.cash <= MaxCash) { s.rubyGifts.Remove(gift); s.cash += gift.cash; }
+			// The reply carries no error: a gift is always taken, the rubies capped.
+			if (gift != null) { s.rubyGifts.Remove(gift); s.cash = Math.Min(MaxCash, s.cash + gift.cash); }
 			return One(new XXP_LINEPANGPANG_V2_AcceptCashInCashMailBoxToC { mailIndex = m.mailIndex, newMailCount = (uint)s.rubyGifts.Count, cash = s.cash });
 		}
 		case XXP_LINEPANGPANG_BuyHPItemInShopToS m: {
@@ -386,6 +393,7 @@ public class GameServer : IServer {
 			r.Add(new XXP_LINEPANGPANG_SinglePlayItemUnLockResultToC());
 		}
 		if (reward != null) r.Add(new XXP_LINEPANGPANG_PlayCountEventToC { hp = (ushort)s.hp, remainHPSec = RemainSec, cash = s.cash, desc = reward.desc });
+		if (s.eventReward != null && s.eventReward.afterRound) r.Add(EventReward());
 		return r.ToArray();
 	}
 
