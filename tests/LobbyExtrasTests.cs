@@ -185,6 +185,12 @@ public class LobbyExtrasTests
         }
         p.Tap("Settings/Policy");
         Assert.Equal("web:  " + Desc("PolicyUrl"), p.log.Last());
+        p.Tap("Settings/UserNo");
+        p.Tap("Settings/UserNo");
+        Assert.True(lc._settings._sno.IsHidden());
+        p.Tap("Settings/UserNo");   // the third tap in a row shows the user number
+        Assert.False(lc._settings._sno.IsHidden());
+        Assert.Equal("user : 100001", p.Text("/Lobby/Settings/UserNumber"));
         p.Tap("/Lobby/Settings/Close");
 
         p = LobbyRun.LogIn();

@@ -122,6 +122,13 @@ public class LobbyTests
         Assert.True(p.Tap("LastWeekRanking(Clone)/OK"));
         Assert.Equal(LobbyState.Main, LobbyRun.lc.state);
         Assert.Null(GameObject.Find("LastWeekRanking(Clone)"));
+
+        var ranking = LobbyRun.lc._rankingList;   // scrolled to about the player's own row; a double tap on Top goes to the top
+        Assert.True(ranking.ScrollPosition > 0);
+        p.Tap("/Lobby/Main/Top");
+        Assert.True(ranking.ScrollPosition > 0);
+        p.Tap("/Lobby/Main/Top");
+        Assert.Equal(0, ranking.ScrollPosition);
         Level.NoFault();
     }
 
@@ -279,5 +286,15 @@ public class LobbyTests
             UnityEngine.Random.seed = seed;
         });
         Assert.Equal(joined, Caramel.instance.joinedLobby._id);
+
+        // that lobby is no longer served: the join is refused, and the retry joins a served one
+        p = Player.Start("Lobby", TextWriter.Null);
+        LobbyRun.data.lobbies.Remove(joined);
+        p.Tap("Enter");
+        Assert.True(p.Until(() => p.Dialog() == LobbyRun.Desc("FailedToAccess"), 2));
+        p.Tap("Yes");
+        Assert.True(p.Until(() => LobbyRun.lc._rankingList.Count > 0, 5));
+        Assert.NotEqual(joined, Caramel.instance.joinedLobby._id);
+        Level.NoFault();
     }
 }

@@ -151,7 +151,8 @@ public class CaramelController : MonoBehaviour {
 
   /// <summary>
   /// Joins with the extra messages. The answer brings the lobby's extras and the user's own info;
-  /// then the lobby is caramel.joinedLobby and OnJoinLobby gets it.
+  /// then the lobby is caramel.joinedLobby and OnJoinLobby gets it. A refused join forgets the last
+  /// lobby and asks whether to retry, so that the retry picks a served one.
   /// </summary>
   public void XLobbyJoin(uint lobbyId, params IMessage[] extras) {
     caramel._error = 0;
@@ -161,7 +162,12 @@ public class CaramelController : MonoBehaviour {
   }
 
   void OnJoin(uint lobbyId, byte[][] extras, LobbyUser member) {
-    if (null == extras) { Fail(Caramel.Error.Refused); return; }
+    if (null == extras) {
+      Fail(Caramel.Error.Refused);
+      LastLobby.Flush();
+      CaramelBehaviour.ShowRetryConnectQuestion();
+      return;
+    }
     Lobby lobby = caramel.lobbies[lobbyId];
     if (null == lobby) { caramel.lobbies[lobbyId] = lobby = new Lobby(lobbyId); }
     foreach (IMessage msg in Load(extras)) { lobby._extras[msg.GetID()] = msg; }

@@ -1,7 +1,8 @@
 // Stand-in for the UI toolkit's scroll list and list rows, written from the game's calls, not from
 // the maker's source. Nothing is drawn or clipped. A list makes its rows from a template: the clone
 // is parented under the list, made active, given the next Index and stacked downwards (each row as
-// high as its tallest sprite or text). Removing a row re-indexes the rest. Nothing scrolls.
+// high as its tallest sprite or text). Removing a row re-indexes the rest. Scrolling keeps a position
+// (0 at the top, 1 at the bottom) and moves nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -108,8 +109,19 @@ public class UIScrollList : MonoBehaviour, IUIObject
         }
     }
 
-    /// <summary>Nothing is drawn or clipped, so there is no scroll position to keep and no camera to update.</summary>
-    public void ScrollListTo(float pos) { }
-    public void ScrollToItem(int index, float scrollTime) { }
+    public float ScrollPosition { get; private set; }
+
+    public void ScrollListTo(float pos) { ScrollPosition = Mathf.Clamp01(pos); }
+
+    /// <summary>Scrolls to the row's top at once: nothing is drawn, so there is no motion to show.</summary>
+    public void ScrollToItem(int index, float scrollTime)
+    {
+        float top = 0f;
+        for (int i = 0; i < index && i < _items.Count; ++i) top += _items[i].Extent;
+        float range = ContentExtents - viewableArea.y;
+        ScrollListTo(range > 0f ? top / range : 0f);
+    }
+
+    /// <summary>Nothing is drawn or clipped, so there is no camera to update.</summary>
     public void UpdateCamera() { }
 }

@@ -10,7 +10,8 @@
 //   key NAME              a key press and release (KeyCode name) for the scripts that read OnGUI
 //   slide PATH VALUE      moves the slider at that path to the value (0 to 1), as a drag on it does
 //   wait SECONDS          runs frames for that much game time
-//   show                  prints the visible texts, the tappable controls (a slider with its value) and the board
+//   show                  prints the visible texts, the tappable controls (a slider with its value), how far each
+//                         list with rows is scrolled (0 top, 1 bottom) and the board
 //   quit
 // Env LOG_LEVEL (default 0) is the client controller's log level (a scene-file value): above zero the
 // frame-rate overlay (FPS) draws its "FPS = n" label, which `show` prints.
@@ -182,14 +183,22 @@ namespace Host
 
         // ---- input ----------------------------------------------------------------------------
 
+        AutoSpriteControlBase lastTapped;
+
         public bool Tap(string what)
         {
             var c = what.Length > 0 ? Control(what) : null;
             if (c != null)
             {
                 bool ok;
+                // While its wiring runs, the tap is a touch at the control, counted as Unity counts taps. The
+                // layout is blank, so controls may share a point: another control than the last counts anew.
+                if (c != lastTapped) Input.ResetTaps();
+                lastTapped = c;
+                Input.Tap(Camera.main ? ScreenPoint(c.transform.position) : new Vector2());
                 try { ok = c.Tap(); }
                 catch (Exception e) { Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); ok = true; }
+                finally { Input.SetTouches(); }
                 if (!ok) Console.Error.WriteLine("cannot tap " + what);
                 Frame();
                 return ok;
@@ -346,6 +355,11 @@ namespace Host
                     + (c is UISlider slider ? "  = " + slider.Value.ToString(CultureInfo.InvariantCulture) : ""));
             }
             foreach (var b in GUI.buttons) s.AppendLine("control \"" + b + "\"");
+            foreach (var g in Objects())
+            {
+                var l = g.GetComponent<UIScrollList>();
+                if (l && g.active && l.Count > 0) s.AppendLine("list    " + Path(g) + "  scrolled " + l.ScrollPosition.ToString("0.00", CultureInfo.InvariantCulture));
+            }
             if (Objects().Any(g => g.GetComponent<Stage>()))
             {
                 s.Append("board   cell (x,y) at screen point (column x, row y)\n       ");

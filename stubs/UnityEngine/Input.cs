@@ -2,6 +2,10 @@
 // Host API:
 //   Input.SetTouches(params Touch[] touches)   the touches the game reads from now on (none: no args)
 //   new Touch(Vector2 position, TouchPhase phase, int tapCount)
+//   Input.Tap(Vector2 position)   a touch that ends at that point, as a tap on a control gives it: its tapCount
+//                                 counts the taps of the same spot (within 10 points) each less than 0.5 s of
+//                                 game time after the one before, as Unity counts them; else 1
+//   Input.ResetTaps()             the next tap counts from 1
 //   GUI.Click(string text)        the next frame's OnGUI passes start with a click event in which
 //                                 GUI.Button with that text returns true
 //   GUI.drawn, GUI.buttons        label and button texts (GUI.buttons: buttons only) drawn in the last
@@ -34,8 +38,22 @@ namespace UnityEngine
     public static class Input
     {
         static Touch[] _touches = new Touch[0];
+        static Vector2 _tapAt;
+        static float _tapTime;
+        static int _taps;
 
         public static void SetTouches(params Touch[] touches) { _touches = touches ?? new Touch[0]; }
+
+        public static void ResetTaps() { _taps = 0; }
+
+        public static void Tap(Vector2 position)
+        {
+            bool again = _taps > 0 && Time.time - _tapTime < 0.5f && Vector2.Distance(position, _tapAt) <= 10f;
+            _taps = again ? _taps + 1 : 1;
+            _tapAt = position;
+            _tapTime = Time.time;
+            SetTouches(new Touch(position, TouchPhase.Ended, _taps));
+        }
 
         public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
         public static int touchCount { get { return _touches.Length; } }

@@ -90,6 +90,7 @@ namespace UnityEngine
             running = false;
             Resources.assets.Clear(); Resources.placeholders.Clear(); AssetBundle.mains.Clear();
             Input.SetTouches();
+            Input.ResetTaps();
             GUI.Clear();
             PlayerPrefs.Unload();
             time = 0; frame = 0;
