@@ -277,7 +277,7 @@ public class GameServer : IServer {
 			return One(new XXP_LINEPANGPANG_GiveHPInMailBoxToC_2 { errCode = e, mailIndex = m.mailIndex, newMailCount = (uint)s.mail.Count, hp = (ushort)s.hp });
 		}
 		case PangYa_LINEPANGPANG_V3.PangYa_LINEPANGPANG_AcceptAllMailToS _: {
-			// All or nothing, as the client clears every row: heart requests are answered, hearts taken up to the cap.
+			// All or nothing, as the client clears every row: heart requests are answered and hearts taken, unless they pass the cap.
 			int n = s.mail.Count(x => x.type != 1);
 			int e = n > 0 && s.hp + n > MaxHP ? E("ERR_EXCEED_MAX_HPCOUNT") : 0;
 			if (e == 0) { s.mail.Clear(); AddHearts(n); }
