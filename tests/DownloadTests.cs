@@ -59,7 +59,7 @@ public class DownloadTests
         }
 
         var loaded = new List<string>();
-        System.Action<string, object> load = (path, data) => loaded.Add(path + "=" + File.ReadAllText((string)data));
+        System.Action<string, object> load = (path, data) => loaded.Add(path + "=" + (data is string f ? File.ReadAllText(f) : "failed"));
         UDownload.QueueList("file://" + dir + "/list.unity3d", null, load);
         Drain();
         Assert.Equal(new[] { "data/a.bytes=hello" }, loaded);
@@ -70,5 +70,14 @@ public class DownloadTests
         UDownload.QueueList("file://" + dir + "/list.unity3d", null, load);
         Drain();
         Assert.Equal(new[] { "data/a.bytes=hello", "data/a.bytes=hello" }, loaded);
+
+        // A missing item fails; the evaluator holds the next one back once, and the next Iterate
+        // asks again.
+        list._items = new List<UDownloadList.Item> { new UDownloadList.Item("data/gone.bytes", 3, UDownloadList.Bundle.ZippedRaw),
+            new UDownloadList.Item("data/a.bytes", 3, UDownloadList.Bundle.ZippedRaw) };
+        int asked = 0;
+        UDownload.QueueList("file://" + dir + "/list.unity3d", null, load, path => path == "data/a.bytes" && asked++ == 0 ? (bool?)null : true);
+        Drain();
+        Assert.Equal(new[] { "data/gone.bytes=failed", "data/a.bytes=hello" }, loaded.GetRange(2, 2));
     }
 }

@@ -60,6 +60,10 @@ public class LobbyExtrasTests
         Assert.True(sm.free);
         Assert.False(sm._freeSpinLabel.IsHidden());
         p.Tap("DailyBonus/Info");
+        // A row for each of the nine rewards; only the first two keep their rare animation.
+        var rows = sm._gachaInfoPopup._list;
+        Assert.Equal(9, rows.Count);
+        Assert.Equal(new[] { 0, 1 }, Enumerable.Range(0, 9).Where(i => ((GachaInfoListItem)rows.GetItem(i)).GetComponentsInChildren<Transform>().Any(t => t.name == "_rareAni")));
         Assert.True(p.Tap("GachaInfoPopup/Close"));
         int before = LobbyRun.data.inventory.Sum(n => n);
         p.Tap("DailyBonus/Spin");
@@ -227,6 +231,11 @@ public class LobbyExtrasTests
         Assert.True(File.GetLastWriteTime(file(200001)) > old);
         Assert.Equal(old, File.GetLastWriteTime(file(200002)));
         Assert.Equal(16, LobbyRun.Row(1)._profile.renderer.material.mainTexture.width);
+
+        // An empty versions.xml starts an empty list, which the new downloads fill.
+        File.WriteAllText(xml, "");
+        p = LobbyRun.LogIn();
+        Assert.True(p.Until(() => File.ReadAllText(xml).Contains("number=\"200001\""), 2));
         Level.NoFault();
     }
 }

@@ -195,6 +195,16 @@ public class LobbyTests
         Assert.False(Player.Control("ItemShop/BonusScore").controlIsEnabled);
         p.Tap("ItemShop/NewHyper");
         Assert.Equal("2", p.Text("/Lobby/Main/ItemShop/TotalPrice"));
+        // None owned: the daily bonus is offered, and its OK opens the level limit's dialog. With a UI
+        // camera that leaves out the Default layer, each dialog adds it only while it is open.
+        var camera = UIManager.instance.uiCameras[0];
+        camera.mask = ~1;
+        p.Tap("ItemShop/MultipleScore");
+        Assert.Equal(LobbyRun.Desc("MoveToDailyBonus"), p.Dialog());
+        p.Tap("Okay");
+        Assert.Equal(LobbyRun.F("DailyBonusLevelLimit", 7), p.Dialog());
+        p.Tap("Okay");
+        Assert.Equal(~1, (int)camera.mask);
         p.Tap("/Lobby/Main/Play");
         Assert.True(p.Until(() => StageControl.instance._stage.started && Jewel.board[0, 0], 5));
         Assert.False(LobbyRun.lc.gameObject.active);

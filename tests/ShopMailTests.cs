@@ -67,6 +67,7 @@ public class ShopMailTests
         p.Tap("AcceptTab");
         Assert.True(p.Until(() => list.Count == 1, 1));
         Assert.Equal(F("MyGiftMgs", "Cony", 10), (list.GetItem(0) as GiftRubyListItem)._msgLabel.Text);
+        Assert.True(p.Until(() => (list.GetItem(0) as GiftRubyListItem)._profile.renderer.material.mainTexture?.width == 16, 1));
         p.Tap("GiftAcceptRow(Clone)/Accept");
         Assert.True(p.Until(() => p.Text("/popups/RubyGiftPopup/Message") == F("OnGiftAccepted", 40), 1));
         Assert.Equal(0, list.Count);

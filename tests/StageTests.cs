@@ -39,6 +39,20 @@ public class StageTests
     }
 
     [Fact]
+    public void J1_NoSwapDuringTheReadyCountdown()
+    {
+        CaramelBehaviour.playCount = 6;
+        var p = Player.Start("Level", System.IO.TextWriter.Null);
+        Assert.True(p.Until(() => StageControl.instance._readyGo[0].active, 5));
+        Level.Board((0, 3, 5), (1, 3, 5), (2, 4, 5));
+        Jewel a = At(2, 4);
+        p.Drag(2, 4, 2, 3);
+        p.Wait(0.5f);
+        Assert.Same(a, At(2, 4));
+        Assert.Equal(0, Scoreboard.instance.score);
+    }
+
+    [Fact]
     public void J1_TimeUpRunsTheEndStepThatBlowsLeftoverHypers()
     {
         var p = Level.Start();
@@ -71,6 +85,21 @@ public class StageTests
             Assert.Equal(hyper, At(2, 3).equipped);
             Assert.Equal(Jewel.Category.Red, At(2, 3).category);
         }
+        Level.NoFault();
+    }
+
+    [Fact]
+    public void J2_AColumnThatCrossesTwoRowsJoinsThemIntoOneRun()
+    {
+        var p = Level.Start();
+        // The drag clears column 3's yellows; its reds fall beside rows 4 and 5's reds and onto (3,6).
+        Level.Board((3, 0, 3), (3, 1, 5), (3, 2, 5), (3, 3, 0), (3, 4, 0), (3, 5, 6), (3, 6, 5), (4, 5, 0),
+            (1, 4, 5), (2, 4, 5), (1, 5, 5), (2, 5, 5), (4, 4, 1));
+        Level.stage._scribe = new PatternScribe();
+        p.Drag(4, 5, 3, 5);
+        Assert.True(p.Until(() => Scoreboard.instance.maxCombo >= 1, 3));
+        // 200 for the yellows; then one merged run of seven: 800, and 220 for combo 1.
+        Assert.Equal(200 + 800 + 220, Scoreboard.instance.score);
         Level.NoFault();
     }
 
@@ -170,14 +199,22 @@ public class StageTests
         Assert.True(p.Until(() => Level.stage.freeJewels.Count == 0 && Level.Settled(), 2));
         Assert.DoesNotContain(Jewel.board.Cast<Jewel>(), j => j.movable);
         Assert.True(p.Until(() => Jewel.board.Cast<Jewel>().Any(j => j.movable), 1.5f));
+
+        // A new board first read with the pattern has no run and no move: it is read anew at once.
+        Assert.True(p.Until(Level.Settled, 3));
+        Level.stage._scribe = new PatternScribe { reads = 49 };
+        Level.stage.NewBoard(j => j.transform.localPosition = j.dest);
+        Assert.Contains(Jewel.board.Cast<Jewel>(), j => j.movable);
         Level.NoFault();
     }
 
-    /// <summary>Refills with the colours of Level.Board's pattern until its first refill is written.</summary>
+    /// <summary>Refills with the colours of Level.Board's pattern until its first refill is written,
+    /// or for its first reads only.</summary>
     class PatternScribe : Stage.Scribe
     {
         bool _written;
-        public override void Read(Jewel j) { if (_written) base.Read(j); else j.category = (Jewel.Category)((j.x + 2 * j.y) % 7); }
+        public int reads = int.MaxValue;
+        public override void Read(Jewel j) { if (_written || reads-- <= 0) base.Read(j); else j.category = (Jewel.Category)((j.x + 2 * j.y) % 7); }
         public override void Write(Stage s) { base.Write(s); _written = true; }
     }
 

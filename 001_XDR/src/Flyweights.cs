@@ -290,7 +290,7 @@ public class Flyweights : MonoBehaviour
                 ctor = t => { 
                     SpriteRoot sprite = _managers[i].CreateSprite(t);
                     if(!sprite) Logger.LogError(t.name);
-                    return sprite.gameObject;
+                    return sprite ? sprite.gameObject : null;
                 } ;
             }
             
@@ -306,7 +306,6 @@ public class Flyweights : MonoBehaviour
                 go.transform.position += offset;
                 go.name = go.name.Substring(0, go.name.LastIndexOf("(Clone)"));
                 go.transform.parent = transform;
-                go.transform.position += offset;
                 
                 lst.Add(new Fly(go));
 

@@ -90,7 +90,7 @@ public class GachaInfoListItem : UIListItemContainer
 		if (index > 1)
 		{
 			RemoveChild(_rareAni.gameObject);
-			Destroy(_rareAni);
+			Destroy(_rareAni.gameObject);
 			_rareAni = null;
 		}
 
@@ -133,7 +133,7 @@ public class GachaInfoListItem : UIListItemContainer
 	public override void OnEnable()
 	{
 		base.OnEnable();
-		if (Index == 1 || Index == 2)
+		if (Index == 0 || Index == 1)
 		{
 			// _rareAni is null when SetInfo removed it.
 			if (_rareAni)

@@ -12,7 +12,12 @@ public class GachaInfoPopup : MonoBehaviour
 		gameObject.SetActiveRecursively(true);
 		_list.ClearList(true);
 
-		_list.CreateItem(_listItem_spin.gameObject);
+		// One row per reward position (0 to 8), each showing the free or the paid rewards.
+		for (int i = 0; i < 9; ++i)
+		{
+			GachaInfoListItem item = _list.CreateItem(_listItem_spin.gameObject) as GachaInfoListItem;
+			item.SetInfo(i, bFree);
+		}
 	}
 	
 	void OnEnable()

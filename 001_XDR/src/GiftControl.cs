@@ -142,14 +142,19 @@ public class GiftControl : CaramelBehaviour
 		bool hasMail = msg.mailList.Count > 0;
 		_noGifts.Hide(hasMail);
 		_noGiftsLabel.Hide(hasMail);
-		// With an empty mail list, the cached unread count and the badge text keep their previous
-		// values.
+		// With an empty mail list, the cached unread count is zero and the badge is hidden.
 		if (hasMail)
 		{
 			RubyGiftButton.unreads = msg.mailList.Count;
 			_unreads.Text = msg.mailList.Count.ToString();
 			_unreads.Hide(false);
 			_unreadsBack.Hide(false);
+		}
+		else
+		{
+			RubyGiftButton.unreads = 0;
+			_unreads.Hide(true);
+			_unreadsBack.Hide(true);
 		}
 		
 		foreach (XXP_LINEPANGPANG_V2_CashMailInfo info in msg.mailList)

@@ -56,6 +56,11 @@ public class GiftRubyListItem : UIListItemContainer
 		_userNo			= info.friendUserNo;
 		_mailIdentifier	= info.mailID;
 		_photoUrl		= info.photoURL;
+		// The row was enabled before its URL was set, so OnEnable started no download.
+		if (!string.IsNullOrEmpty(_photoUrl))
+		{
+			PortraitLoader.instance.Download(_profile, _photoUrl, _userNo);
+		}
 	}
 
 	public override void OnEnable()

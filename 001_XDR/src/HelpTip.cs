@@ -69,7 +69,7 @@ public class HelpTip : MonoBehaviour
 		_okay = okay;
 		if(nPlayCnt < 0 || nPlayCnt >= _tipPage.Length)
 		{
-			_curpage = Mathf.Clamp(_curpage, 0, _tipPage.Length);
+			_curpage = Mathf.Clamp(_curpage, 0, _tipPage.Length - 1);
 		}
 		SetTutorial();
 		FadeInSpriteAndText(gameObject, 0.5f);

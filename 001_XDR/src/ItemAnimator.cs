@@ -5,9 +5,9 @@ using System.Collections;
 public class ItemAnimator : MonoBehaviour {
 	/// <summary>
 	/// Play indexes this array by (int)Cpp.Effect. Slot 2 is the pop and slot 3 the default glow.
-	/// Awake touches slots 0 to 9, so at least ten entries are needed.
+	/// Awake touches slots 0 to 9 unless the array is empty, so a filled one needs ten entries.
 	/// </summary>
-	public GameObject[] _effects;
+	public GameObject[] _effects = new GameObject[0];
 	public Material _glowMaterial;
 	public Material _additiveMaterial;
 	public Material _modulateMaterial;
@@ -57,6 +57,8 @@ public class ItemAnimator : MonoBehaviour {
 		// Only the first instance assigns materials and becomes the singleton. Later ones only
 		// warn and stay alive.
 		if (_instance == null) {
+			// The lazily created instance has no effects, so it only becomes the singleton.
+			if (_effects.Length == 0) { _instance = this; return; }
 			// material이랑 sheet에 따라서 수정해야함.
 			_effects[2].renderer.sharedMaterial = _glowMaterial;
 			_effects[0].renderer.sharedMaterial = _additiveMaterial;

@@ -29,7 +29,7 @@ public class ItemButton : UIButton
             {
                 Caramel.instance._controller.StartCoroutine(_WaitForStart(() =>
                 {
-                    _label.PlayAnim((int)_item);
+                    _label.PlayAnim(_item.ToString());
                 }));
             }
             else

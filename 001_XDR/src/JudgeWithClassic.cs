@@ -199,9 +199,16 @@ internal class JudgeWithClassic : Skills.RandomSelector, IJudge
 		}
 		
 		foreach (Jewel each in seq) {
-			if (each == j)
+			if (each == j || old.Contains(each))
 				continue;
 			
+			// Another crossing point brings its own earlier run, which joins this one.
+			Sequence other = LookupClusters(each) ;
+			if (other != null) {
+				foreach (Jewel o in other) old.AddLast(o) ;
+				_setOfSequences.Remove(other) ;
+				continue;
+			}
 			old.AddLast(each) ;
 		}
 		

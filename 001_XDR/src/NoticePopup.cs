@@ -227,8 +227,8 @@ public class NoticePopup : SimpleSprite
 		// inactive object, so PortraitLoader runs it.
 		PortraitLoader.instance.StartCoroutine(_Download(url, delegate(WWW www) {
 			// Checked again after the wait, because the row or the ranking list can change during
-			// the download.
-			if (item == null || LobbyControl.instance._rankingList.gameObject.active == false)
+			// the download; a failed download closes the popup the same way.
+			if (item == null || LobbyControl.instance._rankingList.gameObject.active == false || www.error != null)
 			{
 				ClosePopup();
 				return;
@@ -266,7 +266,8 @@ public class NoticePopup : SimpleSprite
 	}
 	
 	/// <summary>
-	/// The callback receives the request once it finishes, whether or not it succeeded.
+	/// The callback receives the request once it finishes, whether or not it succeeded; it is
+	/// disposed after the callback.
 	/// </summary>
 	IEnumerator _Download(string url, System.Action<WWW> completed)
 	{
@@ -274,6 +275,7 @@ public class NoticePopup : SimpleSprite
 		yield return www;
 
 	completed(www);
+		www.Dispose();
 	}
 	
 	void OnCloseButtonClicked()

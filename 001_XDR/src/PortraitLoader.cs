@@ -197,6 +197,7 @@ public class PortraitLoader : CaramelBehaviour
 							if(8 == tex.width && 8 == tex.height)
 							{
 								Texture2D.Destroy(tex);
+								www.Dispose();
 								continue;
 							}
 							info._sprite.renderer.material.mainTexture = tex;

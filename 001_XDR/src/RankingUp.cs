@@ -129,6 +129,7 @@ public class RankingUp : PackedSprite
 				if (www.error != null) 
 				{
 					Logger.LogWarning(www.error);
+					www.Dispose();
 					return;
 				}
 				
@@ -160,6 +161,7 @@ public class RankingUp : PackedSprite
 				if (www.error != null) 
 				{
 					Logger.LogWarning(www.error);
+					www.Dispose();
 					return;
 				}
 				

@@ -320,7 +320,7 @@ public class SlotMachine : CaramelBehaviour {
 		// Random faces during the spin only. Range(int, int) excludes 6, so the values are 0–5.
 		item.category = (GatchaItem.Category)UnityEngine.Random.Range(0, 6);
 		
-		AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.By, _positions[i], _destPositions[i],
+		AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.FromTo, _positions[i], _destPositions[i],
 		                   EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.Linear), tick, 0f,
 		                   null,
 		                   (EZAnimation anim) => {
@@ -422,7 +422,7 @@ public class SlotMachine : CaramelBehaviour {
 		} else {
 			item.category = _slotAlignment[i];
 		}
-		AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.By, _positions[i], _settlePositions[i],
+		AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.FromTo, _positions[i], _settlePositions[i],
 		                   EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.BackEaseOut), duration, 0f,
 		                   null,
 		                   (EZAnimation anim) => {

@@ -217,9 +217,9 @@ public class Speaker : MonoBehaviour
 			{
 				if(i != null && i.name == match)
 	 			{
-					// Returning right after Add keeps the enumeration of _clips from continuing
-					// over a modified list.
-					_clips.Add(tag, i); //같은 리스소가 있으면 추가만 하고 로딩은 생략
+					// Returning right after the set keeps the enumeration of _clips from continuing
+					// over a modified list. The tag may already be there when the map was rebuilt.
+					_clips[tag] = i; //같은 리스소가 있으면 추가만 하고 로딩은 생략
 					Logger.Log.Invoke("already loaded AudioClip : " + filename);
 					return true;
 	 			}
@@ -389,7 +389,7 @@ public class Speaker : MonoBehaviour
 			if(next == null)
 			{
 				Logger.LogError.Invoke("unable to find audio clip : " + sound.ToString());
-				break;
+				continue;
 			}			
 			_effect.PlayOneShot(next);
 		}
@@ -420,7 +420,8 @@ public class Speaker : MonoBehaviour
 		{
 			if ( _effect.clip != next )
 			{
-				Logger.LogWarning.Invoke("forced to stop playing audio clip : " + _effect.clip.name);
+				// A one-shot may be sounding while no loop clip was ever set.
+				Logger.LogWarning.Invoke("forced to stop playing audio clip : " + (_effect.clip ? _effect.clip.name : string.Empty));
 				_effect.Stop();
 			}
 			else	//다른 오디오 클립을 연주중이지 않으면 리턴

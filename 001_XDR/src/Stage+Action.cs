@@ -870,7 +870,7 @@ public partial class Stage {
     }
 
     void _Ready(Stage s) {
-      s.inputEnabled = true;
+      s.inputEnabled = false;
 
       Speaker.instance.StopMusic();
 

@@ -304,6 +304,10 @@ public partial class Stage : CaramelBehaviour
         if (movable) {
           break;
         } else {
+          // The board is full, so Arrange alone changes nothing: every jewel is read anew.
+          foreach (Jewel j in _freeJewels) {
+            _scribe.Read(j);
+          }
           Arrange();
         }
       }

@@ -325,8 +325,8 @@ public class StageControl : CaramelBehaviour, Scene
     IEnumerator _OnActivated()
     {
         if (_latch) yield break;
-        yield return null;
         _latch = true;
+        yield return null;
 
         while (!_stage.started)
         {

@@ -70,7 +70,7 @@ public class Sugar {
       }
       int colon = url.IndexOf(':');
       int slash = url.IndexOf('/');
-      if (0 < colon) {
+      if (0 < colon && (slash < 0 || colon < slash)) {
         controller.addresses[address] = url.Substring(0, colon);
         if (0 < slash) {
           int port;

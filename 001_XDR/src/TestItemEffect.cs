@@ -85,7 +85,8 @@ public class TestItemEffect : MonoBehaviour {
 			break;
 		
 		case KeyCode.LeftArrow:
-			column = --column %3;
+			// Wraps left: from column 0 the next press goes to 2.
+			column = (column + 2) %3;
 			break;
 		case KeyCode.RightArrow:
 			// Wraps right: from column 2 the next press goes to 0.

@@ -19,6 +19,8 @@ public class Timer {
         };
 
         _tasks[key] = task;
+        // A key dropped by Clear and set again before the next Tick must not be removed there.
+        _idles.Remove(key);
     }
     
     /// <summary>

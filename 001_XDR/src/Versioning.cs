@@ -92,8 +92,9 @@ internal class Versioning
 	}
 	
 	/// <summary>
-	/// Returns false only when the file exists but is empty. A missing or unparsable file leaves
-	/// the previous in-memory list as it was, and an unparsable one is also deleted.
+	/// Returns false only when the file exists but is empty, and the list is then empty. A missing
+	/// or unparsable file leaves the previous in-memory list as it was, and an unparsable one is
+	/// also deleted.
 	/// </summary>
 	public static bool Load()
 	{
@@ -112,7 +113,10 @@ internal class Versioning
 			File.Delete(_path);
 		}
 		
-		return (_dictionary == null) ? false : true;
+		if (_dictionary != null) return true;
+		// An empty file leaves an empty list, so later adds, saves and flushes still work.
+		_dictionary = new SortedList<long, Picture>();
+		return false;
 	}
 	
 	public static void AddPicture(Picture pic)

@@ -32,13 +32,12 @@ public class YesNoDialog : CaramelBehaviour
 	private Action _okay;
 	private Action _deny;
 	
+	/// <summary>
+	/// Hidden as it wakes, not at Start: a dialog made on first use is shown before its Start runs.
+	/// </summary>
 	void Awake()
 	{
 		_instance = this;
-	}
-	
-	void Start()
-	{
 		gameObject.SetActiveRecursively(false);
 	}
 	
@@ -93,24 +92,23 @@ public class YesNoDialog : CaramelBehaviour
 		// Hidden before the callback runs, so a callback that opens another dialog is not hidden
 		// afterwards.
 		gameObject.SetActiveRecursively(false);
-		if(_deny != null) _deny();
-        
+        // The mask is reset first too, so a dialog the callback opens adds the layer again.
         if(layerChanged)
         {
             ResetMask(1 << LayerMask.NameToLayer("Default"));
             layerChanged = false;
         }
+		if(_deny != null) _deny();
 	}
 	
 	void OnOkay()
 	{
 		gameObject.SetActiveRecursively(false);
-		if(_okay != null) _okay();
-
         if(layerChanged)
         {
             ResetMask(1 << LayerMask.NameToLayer("Default"));
             layerChanged = false;
         }
+		if(_okay != null) _okay();
 	}
 }

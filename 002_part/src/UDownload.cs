@@ -124,6 +124,11 @@ public class UDownload {
 	/// finished one is disposed here.
 	/// </summary>
 	static public WWW Cancel() {
+		// A list being walked still holds its own bundle request.
+		if (_queue.Count > 0 && _queue[0]._list != null && _queue[0]._list._www != null) {
+			_queue[0]._list._www.Dispose();
+			_queue[0]._list._www = null;
+		}
 		_queue.Clear();
 		_state = State.Initial;
         if (_www != null) {
@@ -184,6 +189,9 @@ public class UDownload {
                 return Iterate();
 			}
 			break;
+		// A node paused after a failed item resumes like one paused after a download.
+		case State.Failed:
+		case State.Cancelled:
 		case State.Downloading:
 			node = _queue[0];
 			if (!_www.isDone) {
@@ -298,7 +306,7 @@ public class UDownload {
                 return;
 		    }
 		}
-		else if (_state == State.Failed || _state == State.Cancelled) {
+		else if (!node._paused && (_state == State.Failed || _state == State.Cancelled)) {
             // With a loader, failures are counted only when no retries remain, so a retried item
             // stays current.
             if (loader != null) {

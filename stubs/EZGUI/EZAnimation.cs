@@ -3,10 +3,10 @@
 // a coroutine on EZAnimator.instance over game time: after `delay` it takes its start value, calls
 // the start delegate, moves the value with the interpolator each frame, and after `duration` sets
 // the end value and calls the completion delegate (`running` is still true while it runs). With
-// both a start and an end value given, every mode goes from start to end; with only an end value
-// (the game gives one only with To), it goes from the current value to it. Stop() ends a tween
-// where it is, without the completion delegate; a tween whose subject is destroyed ends the same
-// way. Positions and scales are local.
+// both a start and an end value given, every mode goes from start to end, save a position's By,
+// which goes from start by the end value; with only an end value (the game gives one only with
+// To), it goes from the current value to it. Stop() ends a tween where it is, without the completion delegate; a tween whose
+// subject is destroyed ends the same way. Positions and scales are local.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -179,7 +179,7 @@ public class AnimatePosition : AnimateVector3
     public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 start, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
     {
         var a = new AnimatePosition();
-        a.Setup(sub, true, start, dest);
+        a.Setup(sub, true, start, mode == ANIM_MODE.By ? start + dest : dest);
         a.Run(interp, dur, delay, startDel, del);
         return a;
     }
