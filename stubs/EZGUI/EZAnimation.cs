@@ -5,8 +5,9 @@
 // the end value and calls the completion delegate (`running` is still true while it runs). With
 // both a start and an end value given, every mode goes from start to end, save a position's By,
 // which goes from start by the end value; with only an end value (the game gives one only with
-// To), it goes from the current value to it. Stop() ends a tween where it is, without the completion delegate; a tween whose
-// subject is destroyed ends the same way. Positions and scales are local.
+// To), it goes from the current value to it. Stop() ends a tween where it is, without the
+// completion delegate; a tween whose subject is destroyed ends the same way. Positions and scales
+// are local.
 using System;
 using System.Collections;
 using UnityEngine;
