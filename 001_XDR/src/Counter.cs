@@ -10,6 +10,7 @@ public class Counter : SpriteText
 	private float _start;
 	private float _dest;
 	private float _duration;
+	private Coroutine _animation;
 	
 	/// <summary>
 	/// On an inactive object the final value is shown at once, with no animation. The starting text
@@ -24,7 +25,7 @@ public class Counter : SpriteText
 			_dest = dest;
 			_duration = duration;
 			
-			Scoreboard.instance.StartCoroutine(_Animate());
+			if(!_latch) _animation = Scoreboard.instance.StartCoroutine(_Animate());
 		}
 		else
 		{
@@ -51,7 +52,7 @@ public class Counter : SpriteText
 
 	void ShowCountEff()
 	{
-		Scoreboard.instance.StartCoroutine(_Animate());
+		if(!_latch) _animation = Scoreboard.instance.StartCoroutine(_Animate());
 	}
 	
 	IEnumerator _Animate()
@@ -86,6 +87,12 @@ public class Counter : SpriteText
 	protected override void OnDisable()
 	{
 		base.OnDisable();
-		StopCoroutine("_Animate");
+		// The count runs on the scoreboard, so it is stopped there, and the final value is shown.
+		if(_latch && Scoreboard.instance)
+		{
+			Scoreboard.instance.StopCoroutine(_animation);
+			_latch = false;
+			Text = _dest.ToString(format);
+		}
 	}
 }

@@ -39,6 +39,8 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) { Scheduler.StopCoroutines(this, methodName); }
 
+        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; routines?.Remove(routine); } }
+
         public void StopAllCoroutines() { Scheduler.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { Scheduler.Invoke(this, methodName, time, -1); }
