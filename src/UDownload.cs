@@ -166,12 +166,12 @@ public class UDownload {
 			break;
 		case State.Finding:
 			node = _queue[0];
-			var already = node._finding.MoveNext();
+			var yielded = node._finding.MoveNext();
 			// A null yield from the finder means keep waiting until the next call.
-			if (already && node._finding.Current == null) return true;
+			if (yielded && node._finding.Current == null) return true;
 			// Finder finishing, or yielding true, starts the download; yielding false fails the
 			// node.
-			if (!already || ((bool)node._finding.Current)) {
+			if (!yielded || ((bool)node._finding.Current)) {
                 if (_www == null) {
                     _www = node.www;
                 }
