@@ -156,7 +156,7 @@ public class FeverTime : CaramelBehaviour {
         // The clamp makes an overflow land exactly on 1.0. A full gauge upgrades one random jewel
         // that has no equipment, then empties.
         if (_gauge.Value == 1.0f) {
-            List<Jewel> idle = new List<Jewel>(49);
+            List<Jewel> idle = new List<Jewel>(Stage.CAPACITY);
             Jewel[,] jewels = Jewel.board;
             int i;
             int X = jewels.GetLength(0);

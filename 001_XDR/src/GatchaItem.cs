@@ -37,7 +37,7 @@ public class GatchaItem : MonoBehaviour
 			int type = (int)value;
 			// 6 is the number of real categories. An out-of-range value is logged but the display
 			// code still runs.
-			if(type < 0 || type >= 6)
+			if(type < 0 || type >= (int)Category.Max)
 			{
 				Debug.LogError("undefined spin item error! = " + value);
 			}

@@ -323,7 +323,7 @@ public class ItemShop : SpriteManager
 		IMessage msg;
 		// The inventory message lives in the joined lobby's extras under this key. Without it, all
 		// three spin items are locked.
-		if(joined != null && joined._extras.TryGetValue(233733754, out msg)){
+		if(joined != null && joined._extras.TryGetValue(XXP_LINEPANGPANG_V2_InventoryItemInfoToC.nMsgID, out msg)){
 			XXP_LINEPANGPANG_V2_InventoryItemInfoToC itemInfos = msg as XXP_LINEPANGPANG_V2_InventoryItemInfoToC;
 			foreach(XXP_LINEPANGPANG_V2_InventoryItemInfo info in itemInfos.inventoryItemInfoList){
 				// Unlocked once the player's level reaches lvLimit. With lvLimit 10, level 10

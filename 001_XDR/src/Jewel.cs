@@ -73,8 +73,8 @@ public class Jewel : MonoBehaviour {
 
     public class Simulator
     {
-        private List<Jewel> _removals = new List<Jewel>(49);
-        private List<Jewel> _tickables = new List<Jewel>(49);
+        private List<Jewel> _removals = new List<Jewel>(Stage.CAPACITY);
+        private List<Jewel> _tickables = new List<Jewel>(Stage.CAPACITY);
 
         public List<Jewel> tickables { get { return _tickables; } }
 
@@ -115,7 +115,7 @@ public class Jewel : MonoBehaviour {
     private AnimatePosition mover;
     private List<ICommand>[] _commands = new List<ICommand>[] { new List<ICommand>(), new List<ICommand>() };
     private LinkedList<Vector3> _sequence = new LinkedList<Vector3>();
-    private static Jewel[,] _board = new Jewel[7, 7];
+    private static Jewel[,] _board = new Jewel[Stage.COL, Stage.ROW];
     private static Stage _stage = null;
     private static Flyweights _flyweights = null;
     private static Flyweights _hyperEffects = null;
@@ -160,7 +160,7 @@ public class Jewel : MonoBehaviour {
             // Max or anything above it is replaced by a random colour from the stage, which must
             // already be set. Hyper3 (-1) is stored as is.
             int i = (int)value;
-            _category = (i >= 7) ? _stage.randomCategory : value;
+            _category = (i >= (int)Category.Max) ? _stage.randomCategory : value;
         }
     }
     private static List<Jewel> tickables { get { return _simulator.tickables; } }
@@ -361,12 +361,12 @@ public class Jewel : MonoBehaviour {
 
     public bool HitVertically() {
         int i = _CountMatch(Direction.Top, Direction.Bottom);
-        return i >= 3;
+        return i >= Stage.MIN_MATCH;
     }
 
     public bool HitHorizontally() {
         int i = _CountMatch(Direction.Left, Direction.Right);
-        return i >= 3;
+        return i >= Stage.MIN_MATCH;
     }
 
     /// <summary>

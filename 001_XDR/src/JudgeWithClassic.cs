@@ -51,16 +51,16 @@ internal class JudgeWithClassic : Skills.RandomSelector, IJudge
 		_setOfSequences.Clear() ;
 		
 		// 가로 방향
-		for (int y = 0; y < 7; y++) {
-			for (int x = 0; x < 7; x++) {
+		for (int y = 0; y < Stage.ROW; y++) {
+			for (int x = 0; x < Stage.COL; x++) {
 				_MatchJewels(Jewel.board[x, y]);
 			}
 			// Closing the run at the end of each row keeps a run from wrapping onto the next row.
 			_Accumulate();
 		}
 		// 세로 방향
-		for (int x = 0; x < 7; x++) {
-			for (int y = 0; y < 7; y++) {
+		for (int x = 0; x < Stage.COL; x++) {
+			for (int y = 0; y < Stage.ROW; y++) {
 				_MatchJewels(Jewel.board[x, y]);
 			}
 			_Accumulate();
@@ -157,7 +157,7 @@ internal class JudgeWithClassic : Skills.RandomSelector, IJudge
 	protected virtual	void _Accumulate() {
 		// A jewel already in _bangs is a crossing point, so the run is folded into the older
 		// sequence holding it. Only unmerged runs are stored as new sequences.
-		if (_sequence.Count >= 3) {
+		if (_sequence.Count >= Stage.MIN_MATCH) {
 			foreach (Jewel j in _sequence) {
 				// _bangs 의 내용을 비교하여 시퀀스 위치 조정
 				if (j.swapping) {

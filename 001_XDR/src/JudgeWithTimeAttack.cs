@@ -51,7 +51,7 @@ internal class JudgeWithTimeAttack : JudgeWithClassic {
 	
 	//타임어택에서 쓰는 Accumulate도 _Accumulate 니모닉을 붙인다.
 	protected override void _Accumulate() {
-		if (_sequence.Count < 3) {
+		if (_sequence.Count < Stage.MIN_MATCH) {
 			_sequence.Clear();
 			return ;
 		}

@@ -546,7 +546,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 			);
 			break;
 		case LobbyState.Title:
-			if (itemPurchasing.transform.parent == _states[1].transform) { // main-board
+			if (itemPurchasing.transform.parent == _states[(int)LobbyState.Main].transform) { // main-board
 				HideItemPannel();
 			}
 			SetLoginState(LoginState.Not);
@@ -964,7 +964,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		
 		Speaker.instance.Play(SoundTags.RareItemOpen);
 		
-		_rareItemPopup.transform.parent = _states[1].transform;
+		_rareItemPopup.transform.parent = _states[(int)LobbyState.Main].transform;
 		_rareItemPopup.transform.localPosition = new Vector3(320, -480, -80);
 		_rareItemPopup.SetItem(msg.rareItemInfo);
 	}
@@ -1616,7 +1616,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 	private void ShowHeartRefillPopup() {
 		SetState(LobbyState.Main);
 		_heartRefill.gameObject.SetActiveRecursively(true);
-		_heartRefill.transform.parent = _states[1].transform;
+		_heartRefill.transform.parent = _states[(int)LobbyState.Main].transform;
 		_heartRefill.transform.localPosition = new Vector3(320, -480, -20); ;
 	}
 	
@@ -1651,7 +1651,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		// Closing a share list brings back, on the main board, the result object the list was
 		// opened over.
 		if (close == LobbyState.ShareScore || close == LobbyState.ShareLevelup) {
-			_friendList.preObj.transform.parent = _states[1].transform; // Main Board
+			_friendList.preObj.transform.parent = _states[(int)LobbyState.Main].transform; // Main Board
 			_friendList.preObj.transform.localPosition = new Vector3(320, -480, -50);
 			_friendList.preObj.SetActiveRecursively(true);
 			

@@ -84,12 +84,12 @@ public class Messages : MonoBehaviour
 			// gets no row.
 			switch (each.mailType)
 			{
-			case 2:
-			case 3:
+			case (sbyte)MailType.MT_HPGIFT:
+			case (sbyte)MailType.MT_HPREQGIFT:
 				lineObj = _acceptItem;
 				break;
 				
-			case 1:
+			case (sbyte)MailType.MT_HPREQ:
 				lineObj = _sendItem;
 				break;
 

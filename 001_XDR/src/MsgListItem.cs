@@ -43,7 +43,7 @@ public class MsgListItem : UIListItemContainer
 		Logger.LogWarning("friendUserNo = "+info.friendUserNo);
 		// Accept mail (2 or 3) expects a template without a send button, and request mail (1) one
 		// without an accept button; a mismatch only logs an error.
-		if (info.mailType == 2 || info.mailType == 3)
+		if (info.mailType == (sbyte)MailType.MT_HPGIFT || info.mailType == (sbyte)MailType.MT_HPREQGIFT)
 		{
 			if (_sendButton != null)
 				Logger.LogError("do not make '_sendButton'");
@@ -52,7 +52,7 @@ public class MsgListItem : UIListItemContainer
 			_photoUrl = info.photoURL;
 			_userNo = info.friendUserNo;
 		}
-		else if (info.mailType == 1)
+		else if (info.mailType == (sbyte)MailType.MT_HPREQ)
 		{
 			if (_acceptButton != null)
 				Logger.LogError("do not make '_acceptButton'");

@@ -103,7 +103,7 @@ public class NoticePopup : SimpleSprite
 		
 		// Placed under the lobby state at index 1 at a fixed local position before any content is
 		// added.
-		Transform lobbySpace = LobbyControl.instance._states[1].transform;
+		Transform lobbySpace = LobbyControl.instance._states[(int)LobbyState.Main].transform;
 		transform.parent = lobbySpace;
 		transform.localPosition = new Vector3(320, -480, -10);
 		CaramelBehaviour.AdjustPosition( transform, 20 );

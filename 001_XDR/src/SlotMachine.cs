@@ -318,7 +318,7 @@ public class SlotMachine : CaramelBehaviour {
 		column.RemoveFirst();
 		column.busyList.AddLast(item);
 		// Random faces during the spin only. Range(int, int) excludes 6, so the values are 0–5.
-		item.category = (GatchaItem.Category)UnityEngine.Random.Range(0, 6);
+		item.category = (GatchaItem.Category)UnityEngine.Random.Range(0, (int)GatchaItem.Category.Max);
 		
 		AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.FromTo, _positions[i], _destPositions[i],
 		                   EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.Linear), tick, 0f,
@@ -418,7 +418,7 @@ public class SlotMachine : CaramelBehaviour {
 		column.RemoveFirst();
 		column.busyList.AddLast(item);
 		if(_slotAlignment == null || _slotAlignment.Length <= i) {
-			item.category = (GatchaItem.Category)UnityEngine.Random.Range(0, 6);
+			item.category = (GatchaItem.Category)UnityEngine.Random.Range(0, (int)GatchaItem.Category.Max);
 		} else {
 			item.category = _slotAlignment[i];
 		}

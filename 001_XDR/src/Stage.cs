@@ -420,8 +420,8 @@ public partial class Stage : CaramelBehaviour
     int count = 0;
 
     int freeCount = 0;
-    const float width = 88f;
-    const float height = 88f;
+    const float width = Jewel.W;
+    const float height = Jewel.H;
 
     for (int x = 0; x < COL; ++x) {
       float yf = 0.0f;
@@ -619,11 +619,11 @@ public partial class Stage : CaramelBehaviour
   }
 
   public static void AdjustViewPortSize() {
-    AdjustViewPortSize(Camera.main, 640.0f / 960.0f);
+    AdjustViewPortSize(Camera.main, SCREENW / SCREENH);
   }
 
   public static void AdjustViewPortSize(Camera camera) {
-    AdjustViewPortSize(camera, 640.0f / 960.0f);
+    AdjustViewPortSize(camera, SCREENW / SCREENH);
   }
 
   public static void AdjustViewPortSize(Camera camera, float aspect) {
@@ -659,7 +659,7 @@ public partial class Stage : CaramelBehaviour
     camera.clearFlags = CameraClearFlags.Nothing;
   }
   void AdjustOrthographicSize() {
-    const float TARGET_ASPECT = 640f / 960f;
+    const float TARGET_ASPECT = SCREENW / SCREENH;
     float aspect = (float)Screen.width / (float)Screen.height;
 
     float under = TARGET_ASPECT / aspect;

@@ -114,7 +114,7 @@ public class User {
       if (null == message) { continue; }
       _extras[message.GetID()] = message;
       switch (message.GetID()) {
-      case 194285050: {
+      case _LBBY_MemberInfo.nMsgID: {
         // The cast assumes this ID always comes with this message type; any other type throws
         // InvalidCastException.
         _LBBY_MemberInfo info = (_LBBY_MemberInfo)message;
@@ -126,7 +126,7 @@ public class User {
         _rating = info.llRating;
         CaramelBehaviour.LOG(1, "_LBBY_MemberInfo,nick={0},comment={1},gender={2},age={3}", _nick, _comment, _genderPublic, _agePublic);
       } break;
-      case 229111290: {
+      case _ROOM_MemberInfo.nMsgID: {
         _ROOM_MemberInfo info = (_ROOM_MemberInfo)message;
         _genderPublic = info.bShowSex;
         _agePublic = info.bShowAge;
@@ -135,7 +135,7 @@ public class User {
         _level = info.nLevel;
         _rating = info.llRating;
       } break;
-      case 216727530: {
+      case _COMM_FriendInfo.nMsgID: {
         _COMM_FriendInfo info = (_COMM_FriendInfo)message;
         _nick = info.strNickName;
         switch ((int)info.nGender) {

@@ -24,13 +24,9 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 		this.buyGameItemCodeList = new List<long>();
 		this.useInventoryItemList = new List<byte>();
 	}
-	/// <summary>
-	/// This literal repeats nMsgID, as do GetLength, Save and Load. Changing the ID means changing
-	/// every copy.
-	/// </summary>
 	public override int GetID()
 	{
-		return 161318250;
+		return nMsgID;
 	}
 	public override string GetName()
 	{
@@ -41,7 +37,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(161318250);
+			num += Serializer.GetIntLength(nMsgID);
 		}
 		num += Serializer.GetLongLength(this.userNo);
 		// The 4 added here pays for the element count that Save writes as a raw big-endian Int32
@@ -76,7 +72,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(IPAddress.HostToNetworkOrder(161318250));
+			stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Serializer.SaveLong(stream, this.userNo);
 		// The count goes out as a plain Int32 in network byte order, not through Serializer. Load
@@ -99,7 +95,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 			// The ID is read and consumed before it is checked. On a mismatch the stream is
 			// already 4 bytes further on when the exception is thrown.
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != 161318250)
+			if (value != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayStartToS.Load() - Invalid message identifier");
 			}
@@ -157,7 +153,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 	}
 	public override int GetID()
 	{
-		return 114463834;
+		return nMsgID;
 	}
 	public override string GetName()
 	{
@@ -168,7 +164,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(114463834);
+			num += Serializer.GetIntLength(nMsgID);
 		}
 		int num2 = num;
 		XDR.IMessage value = this.rareItemInfo;
@@ -180,7 +176,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(IPAddress.HostToNetworkOrder(114463834));
+			stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Serializer.SaveInt(stream, this.errCode);
 		Serializer.SaveUInt(stream, this.gameSeq);
@@ -196,7 +192,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 		if (!this.bSubMessageFlag)
 		{
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != 114463834)
+			if (value != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayStartToC.Load() - Invalid message identifier");
 			}
@@ -235,7 +231,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToS : XDR.IMessage
 	}
 	public override int GetID()
 	{
-		return 213165594;
+		return nMsgID;
 	}
 	public override string GetName()
 	{
@@ -246,7 +242,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToS : XDR.IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(213165594);
+			num += Serializer.GetIntLength(nMsgID);
 		}
 		return num + Serializer.GetLongLength(this.userNo) + Serializer.GetUIntLength(this.gameSeq) + Serializer.GetUIntLength(this.score);
 	}
@@ -254,7 +250,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToS : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(IPAddress.HostToNetworkOrder(213165594));
+			stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Serializer.SaveLong(stream, this.userNo);
 		Serializer.SaveUInt(stream, this.gameSeq);
@@ -265,7 +261,7 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToS : XDR.IMessage
 		if (!this.bSubMessageFlag)
 		{
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != 213165594)
+			if (value != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_TELRERO_V3_SinglePlayResultToS.Load() - Invalid message identifier");
 			}
@@ -311,7 +307,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 	}
 	public override int GetID()
 	{
-		return 213157770;
+		return nMsgID;
 	}
 	public override string GetName()
 	{
@@ -322,7 +318,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(213157770);
+			num += Serializer.GetIntLength(nMsgID);
 		}
 		int num2 = num;
 		XDR.IMessage value = this.myInfo;
@@ -333,7 +329,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(IPAddress.HostToNetworkOrder(213157770));
+			stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Serializer.SaveInt(stream, this.errCode);
 		Serializer.SaveUInt(stream, this.score);
@@ -355,7 +351,7 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 		if (!this.bSubMessageFlag)
 		{
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != 213157770)
+			if (value != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayResultToC.Load() - Invalid message identifier");
 			}
@@ -396,7 +392,7 @@ public sealed class XXP_LINEPANGPANG_V3_DailyBonusInfoToS : XDR.IMessage
 	}
 	public override int GetID()
 	{
-		return 229329386;
+		return nMsgID;
 	}
 	public override string GetName()
 	{
@@ -407,7 +403,7 @@ public sealed class XXP_LINEPANGPANG_V3_DailyBonusInfoToS : XDR.IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(229329386);
+			num += Serializer.GetIntLength(nMsgID);
 		}
 		return num + Serializer.GetLongLength(this.userNo);
 	}
@@ -415,7 +411,7 @@ public sealed class XXP_LINEPANGPANG_V3_DailyBonusInfoToS : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(IPAddress.HostToNetworkOrder(229329386));
+			stream.Write(IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Serializer.SaveLong(stream, this.userNo);
 	}
@@ -424,7 +420,7 @@ public sealed class XXP_LINEPANGPANG_V3_DailyBonusInfoToS : XDR.IMessage
 		if (!this.bSubMessageFlag)
 		{
 			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != 229329386)
+			if (value != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_DailyBonusInfoToS.Load() - Invalid message identifier");
 			}

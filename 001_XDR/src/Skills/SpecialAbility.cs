@@ -105,7 +105,7 @@ namespace Skills
 	//宝石をランダム選択するための共通部分を切り出したもの
 	public class RandomSelector
 	{
-		protected List<Jewel> _jewels = new List<Jewel>(7 * 7);
+		protected List<Jewel> _jewels = new List<Jewel>(Stage.CAPACITY);
 
 		public RandomSelector()
 		{
