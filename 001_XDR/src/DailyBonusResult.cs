@@ -15,7 +15,7 @@ public class DailyBonusResult : MonoBehaviour
 	/// </summary>
 	void OnOkayButtonClicked()
 	{
-		Logger.Log.Invoke("DailyBonusResult.OnOkayButtonClicked");
+		Logger.Log("DailyBonusResult.OnOkayButtonClicked");
 		gameObject.SetActiveRecursively(false);
 		
 		GameObject dlgCanvas = GameObject.Find("/popups");

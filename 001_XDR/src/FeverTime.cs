@@ -157,18 +157,9 @@ public class FeverTime : CaramelBehaviour {
         // that has no equipment, then empties.
         if (_gauge.Value == 1.0f) {
             List<Jewel> idle = new List<Jewel>(Stage.CAPACITY);
-            Jewel[,] jewels = Jewel.board;
-            int i;
-            int X = jewels.GetLength(0);
-            int j;
-            int Y = jewels.GetLength(1);
-            Jewel jewel;
-            for (i = 0; i < X; i++) {
-                for (j = 0; j < Y; j++) {
-                    jewel = jewels[i, j];
-                    if (jewel && jewel.equipped == Equipment.None) {
-                        idle.Add(jewel);
-                    }
+            foreach (Jewel jewel in Jewel.board) {
+                if (jewel && jewel.equipped == Equipment.None) {
+                    idle.Add(jewel);
                 }
             }
             Jewel picked = Skills.RandomSelector.Select(idle);

@@ -17,13 +17,11 @@ public class ItemSettings : Skills.RandomSelector, Stage.IReaction
     /// </summary>
     public ItemSettings(CalvirixItem itemBits)
     {
-        CalvirixItem itemFlags = itemBits;
-        
-        if(itemFlags != 0) Configure(itemFlags);
+        if(itemBits != 0) Configure(itemBits);
 
         foreach(IItemListener listener in _listeners)
         {
-            listener.OnNotified(itemFlags);
+            listener.OnNotified(itemBits);
         }
     }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using logger = Logger;
 
 public class Jewel : MonoBehaviour {
@@ -809,7 +808,7 @@ public class Jewel : MonoBehaviour {
     /// <summary>
     /// Defaults to Hyper1 when called without an argument.
     /// </summary>
-    public void Hyperize([Optional, DefaultParameterValue(Equipment.Hyper1)] Equipment e) {
+    public void Hyperize(Equipment e = Equipment.Hyper1) {
         equipped = e;
         if (!(gameObject.active)) gameObject.active = true;
         _sequence.Clear();

@@ -69,7 +69,7 @@ internal class JudgeWithTimeAttack : JudgeWithClassic {
 					_sequence.Clear();
 				};
 				Sequence seq = MergeSequence(j, _sequence) ;
-				j.Hyperize(seq as LinkedList<Jewel>) ;
+				j.Hyperize(seq) ;
 				_sequence.swappedJewel = j;
 			}
 		}
@@ -78,7 +78,7 @@ internal class JudgeWithTimeAttack : JudgeWithClassic {
 		
 		// An unmerged run of 4 or more makes its swapped jewel a hyper.
 		if (!_sequence.merged && _sequence.Count > 3) {
-			swap.Hyperize(_sequence as LinkedList<Jewel>) ;
+			swap.Hyperize(_sequence) ;
 		}
 
 		// 기다려야 해도, 한 번은 발동하도록 해 둔다.

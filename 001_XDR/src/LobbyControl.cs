@@ -32,7 +32,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		
 		public void React(LobbyControl control) {
 			control.OnRareItem(_info);
-			control.startupSequence.Remove((IReaction)this);
+			control.startupSequence.Remove(this);
 		}
 	}
 	
@@ -45,7 +45,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		
 		public void React(LobbyControl control) {
 			control.StartGameImmediately(_info);
-			control.startupSequence.Remove((IReaction)this);
+			control.startupSequence.Remove(this);
 		}
 	}
 	
@@ -56,7 +56,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		
 		public void React(LobbyControl control) {
 			control.ShowItemPannel();
-			control.startupSequence.Remove((IReaction)this);
+			control.startupSequence.Remove(this);
 		}
 	}
 	
@@ -79,7 +79,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 			// WaitForMainPlay is appended before this step is removed, so it becomes the first
 			// step that OnMainPlayStart_V2 checks for.
 			control.startupSequence.Add(new WaitForMainPlay()); 
-			control.startupSequence.Remove((IReaction)this);
+			control.startupSequence.Remove(this);
 			
 			// Items stay disabled until the main-play reply turns them on.
 			controller.itemEnabled = false;
@@ -103,7 +103,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		/// </summary>
 		public void React(LobbyControl control) {
 			if (Time.time - birth > 3) {	// over 3 sec
-				control.startupSequence.Remove((IReaction)this);
+				control.startupSequence.Remove(this);
 				if (control.startupSequence.Count == 0) {
 					var reaction = new InitialStatus();
 					control.startupSequence.Add(reaction);
@@ -1109,7 +1109,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		_level.Text        = info.lv.ToString();
 		_experience.Text   = info.expRate + "%";
 		// expRate is a percentage, so 45 fills the bar to 0.45.
-		_experienceProgress.Value = (Single)info.expRate / 100.0f;
+		_experienceProgress.Value = info.expRate / 100.0f;
 		
 		_hearts.SetHearts(info.hp, info.remainSec);
 		_rubyCount.Text    = info.cash.ToString();
@@ -1138,12 +1138,10 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		TimeSpan spanTime = TimeSpan.FromSeconds(nTime);
 		
 		if (spanTime.Days > 0) {
-			string resetTimeStr = string.Format(desc.WeeklyResetTime_DayHour, spanTime.Days.ToString(), spanTime.Hours.ToString());
-			_resetGuide.Text = resetTimeStr;
+			_resetGuide.Text = string.Format(desc.WeeklyResetTime_DayHour, spanTime.Days.ToString(), spanTime.Hours.ToString());
 		}
 		else {
-			string resetTimeStr = string.Format(desc.WeeklyResetTime_HourMinute, spanTime.Hours.ToString(), spanTime.Minutes.ToString());
-			_resetGuide.Text = resetTimeStr;
+			_resetGuide.Text = string.Format(desc.WeeklyResetTime_HourMinute, spanTime.Hours.ToString(), spanTime.Minutes.ToString());
 		}
 		Logger.Log("RefreshResetGuide : Total Second = " + nTime);
 	}
@@ -1617,7 +1615,7 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		SetState(LobbyState.Main);
 		_heartRefill.gameObject.SetActiveRecursively(true);
 		_heartRefill.transform.parent = _states[(int)LobbyState.Main].transform;
-		_heartRefill.transform.localPosition = new Vector3(320, -480, -20); ;
+		_heartRefill.transform.localPosition = new Vector3(320, -480, -20);
 	}
 	
 	private void OnCloseMessageButtonClicked() {

@@ -76,7 +76,7 @@ public class MsgListItem : UIListItemContainer
 			CaramelBehaviour.MakeMessage(typeof(XXP_LINEPANGPANG_GiveHPInMailBoxToS_2),
 			"userNo", (long)Caramel.instance.user._number,
 			"mailIndex", (uint)Index,
-			"mailID", (long)_mailID
+			"mailID", _mailID
 			));
 	}
 	
@@ -88,7 +88,7 @@ public class MsgListItem : UIListItemContainer
 			CaramelBehaviour.MakeMessage(typeof(XXP_LINEPANGPANG_UseHPInMailBoxToS_2),
 			"userNo", (long)Caramel.instance.user._number,
 			"mailIndex", (uint)Index,
-			"mailID", (long)_mailID
+			"mailID", _mailID
 			));		
 	}
 	

@@ -205,7 +205,7 @@ public class RankingListItem : UIListItemContainer
 				CaramelBehaviour.LobbyRelay(CaramelBehaviour.MakeMessage(typeof(XXP_LINEPANGPANG_GiveHPFirendToS),
 					"userNo", (long)Caramel.instance.user._number,
 					"friendIndex", Index,
-					"friendUserNo", (long)_userNo
+					"friendUserNo", _userNo
 					));
 			}					
 			);

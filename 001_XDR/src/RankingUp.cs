@@ -115,7 +115,6 @@ public class RankingUp : PackedSprite
 		
         // Without info there are no URLs, so no download or animation starts.
         if (_info == null) return;
-        if (_info == null) return;
 
         // Reset before downloading so a previous showing's photo isn't seen while the new one
         // loads.

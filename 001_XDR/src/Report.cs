@@ -78,8 +78,8 @@ public class Report : PackedSprite
 		sprite.Hide(false);
 		RefreshColor(sprite);
 		// Keeps the sprite fully inside x 0–640 and y 0 to -650.
-		var w = UnityEngine.Random.Range((float)0.0f + sprite.width * 0.5f, (float)640.0f - sprite.width * 0.5f);
-		var h = UnityEngine.Random.Range((float)0.0f- sprite.height * 0.5f, (float)-650.0f + sprite.height * 0.5f);
+		var w = UnityEngine.Random.Range(0.0f + sprite.width * 0.5f, 640.0f - sprite.width * 0.5f);
+		var h = UnityEngine.Random.Range(0.0f- sprite.height * 0.5f, -650.0f + sprite.height * 0.5f);
 		sprite.transform.position = new Vector3(w, h, 135.0f);
 		sprite.PlayAnim(0);
 	}

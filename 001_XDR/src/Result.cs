@@ -105,7 +105,7 @@ public class Result : CaramelBehaviour
 	
 	public void ShowGlowStart()
 	{
-		Logger.Log.Invoke("ShowGlowStart");
+		Logger.Log("ShowGlowStart");
 		_expEffect.animation.Play();
 		UIManager.instance.StartCoroutine(_GlowStar());
 	}
@@ -183,7 +183,7 @@ public class Result : CaramelBehaviour
 	/// </summary>
 	public void CloseAllReports()
 	{
-		Logger.LogWarning.Invoke("CloseAllReports");
+		Logger.LogWarning("CloseAllReports");
 		if(_lstResult.Count > 0)
 		{
 			GameObject first = _lstResult.First.Value;
@@ -226,7 +226,7 @@ public class Result : CaramelBehaviour
 					nextResult.transform.parent = _main;
 					nextResult.transform.localPosition = new Vector3(320,-480,-50);
 					nextResult.SetActiveRecursively(true);
-					Logger.Log.Invoke("nextResult.naem = " + nextResult.name);
+					Logger.Log("nextResult.naem = " + nextResult.name);
 					if(nextResult.name == "RankingUp")
 					{
 						Speaker.instance.Play(SoundTags.Levelup);	

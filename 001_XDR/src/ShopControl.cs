@@ -74,7 +74,7 @@ public class ShopControl : CaramelBehaviour {
             icon.PlayAnim(Mathf.Clamp(item.Index, 0, item._icon.animations.Length - 1));
             if (icon.IsHidden()) {
                 icon.gameObject.active = false;
-            };
+            }
         }
 
         // The cash notices are shown only for Japanese.

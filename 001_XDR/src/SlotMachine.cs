@@ -573,7 +573,7 @@ public class SlotMachine : CaramelBehaviour {
 		// so whole days are not shown.
 		if(!(free = (nextFreeSpin == 0))) {
 			TimeSpan time = TimeSpan.FromSeconds(nextFreeSpin);
-			_footText.Text = string.Format(desc.NextFreeSpin, (int)time.Hours, (int)time.Minutes);
+			_footText.Text = string.Format(desc.NextFreeSpin, time.Hours, time.Minutes);
 		}
 		if(!_spinButton.controlIsEnabled) {
 			_spinButton.controlIsEnabled = true;

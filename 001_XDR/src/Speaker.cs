@@ -72,7 +72,7 @@ public class Speaker : MonoBehaviour
 		get{ return _mute; }
 		set
 		{
-			Logger.LogWarning.Invoke("mute = " + value);
+			Logger.LogWarning("mute = " + value);
 			_mute = value;
 			_effect.mute = value;
 			_music.mute = value;
@@ -112,13 +112,13 @@ public class Speaker : MonoBehaviour
 		else if(_instance != this)
 		{
 			Destroy(gameObject);
-			Logger.LogWarning.Invoke("speaker object already exist.");
+			Logger.LogWarning("speaker object already exist.");
 			return;
 			
 		}
 		else
 		{
-			Logger.Log.Invoke("already asigned same object instance.");
+			Logger.Log("already asigned same object instance.");
 			return;
 		}
 	}
@@ -201,7 +201,7 @@ public class Speaker : MonoBehaviour
 		}
 		else //실패
 		{
-			Logger.LogError.Invoke("unable to find filename : " + tag);
+			Logger.LogError("unable to find filename : " + tag);
 			return false;
 		}
 	
@@ -220,20 +220,20 @@ public class Speaker : MonoBehaviour
 					// Returning right after the set keeps the enumeration of _clips from continuing
 					// over a modified list. The tag may already be there when the map was rebuilt.
 					_clips[tag] = i; //같은 리스소가 있으면 추가만 하고 로딩은 생략
-					Logger.Log.Invoke("already loaded AudioClip : " + filename);
+					Logger.Log("already loaded AudioClip : " + filename);
 					return true;
 	 			}
 			}
 		}
 		else
 		{
-			Logger.LogError.Invoke("tag (" + tag + ") does not have a filename.");
+			Logger.LogError("tag (" + tag + ") does not have a filename.");
 		}
 		
 		AudioClip test;
 		if(_clips.TryGetValue(tag, out test)) //이미 추가되어 있으면 로딩 생략
  		{
-			Logger.Log.Invoke("already loaded AudioClip : " + tag.ToString());
+			Logger.Log("already loaded AudioClip : " + tag.ToString());
 			return true;
  		}
 		
@@ -241,7 +241,7 @@ public class Speaker : MonoBehaviour
 		
 		if(test == null) //로딩에 실패했으면...
 		{
- 			Logger.LogError.Invoke("unable to find audio clip  : " + filename);
+ 			Logger.LogError("unable to find audio clip  : " + filename);
  			return false;
  		}
 		
@@ -252,7 +252,7 @@ public class Speaker : MonoBehaviour
 		catch(System.ArgumentException)
 		{
 			//실패해도 진행하는데 문제는 없음
-			Logger.LogError.Invoke(tag + " is already exist. : " + test.name);
+			Logger.LogError(tag + " is already exist. : " + test.name);
 		}
 		return true;
 	}
@@ -388,7 +388,7 @@ public class Speaker : MonoBehaviour
 			
 			if(next == null)
 			{
-				Logger.LogError.Invoke("unable to find audio clip : " + sound.ToString());
+				Logger.LogError("unable to find audio clip : " + sound.ToString());
 				continue;
 			}			
 			_effect.PlayOneShot(next);
@@ -421,7 +421,7 @@ public class Speaker : MonoBehaviour
 			if ( _effect.clip != next )
 			{
 				// A one-shot may be sounding while no loop clip was ever set.
-				Logger.LogWarning.Invoke("forced to stop playing audio clip : " + (_effect.clip ? _effect.clip.name : string.Empty));
+				Logger.LogWarning("forced to stop playing audio clip : " + (_effect.clip ? _effect.clip.name : string.Empty));
 				_effect.Stop();
 			}
 			else	//다른 오디오 클립을 연주중이지 않으면 리턴
@@ -468,7 +468,7 @@ public class Speaker : MonoBehaviour
 			AudioClip next = GetClip(tag);
 			if ( _effect.clip != next )
 			{
-				Logger.LogWarning.Invoke("playing different audio clip. : " + _effect.clip.name);
+				Logger.LogWarning("playing different audio clip. : " + _effect.clip.name);
 				return false;
 			}
 			else

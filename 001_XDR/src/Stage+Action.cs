@@ -712,7 +712,7 @@ public partial class Stage {
             if (packed) {
               packed.SetCurFrame(0);
             }
-            anim.SetAnimCompleteDelegate((SpriteBase.AnimCompleteDelegate)null);
+            anim.SetAnimCompleteDelegate(null);
           });
           jewel.Animate();
         }
@@ -1170,8 +1170,7 @@ public partial class Stage {
       if (m._j) {
         return m._j.invalid ? null : m._j;
       }
-      Jewel j = Jewel.board[m.x, m.y];
-      return j;
+      return Jewel.board[m.x, m.y];
     }
   }
   #endregion
@@ -1208,8 +1207,7 @@ public partial class Stage {
       _proceed = DoNothing;
     }
     public override string ToString() {
-      string str = "Stage+HyperBang" + ", cat = " + _block.category + ", x = " + _block.x + ", y = " + _block.y;
-      return str;
+      return "Stage+HyperBang" + ", cat = " + _block.category + ", x = " + _block.x + ", y = " + _block.y;
     }
     void DoNothing(Stage s) {
       // Ages only while the timer runs. After 3 s the reaction removes itself even if its

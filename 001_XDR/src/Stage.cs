@@ -136,7 +136,7 @@ public partial class Stage : CaramelBehaviour
   public Jewel.Category randomCategory {
     get {
       // The upper bound is exclusive: with _maxCategory 7 this yields categories 0 to 6.
-      return (Jewel.Category)_random.Next(0, (int)_maxCategory);
+      return (Jewel.Category)_random.Next(0, _maxCategory);
     }
   }
 
@@ -200,7 +200,7 @@ public partial class Stage : CaramelBehaviour
     //++ create a list of free jewels.
     //
     for (int i = 0; i < CAPACITY; ++i) {
-      GameObject go = (GameObject) _flyweights.Acquire((int)0);
+      GameObject go = (GameObject) _flyweights.Acquire(0);
       Jewel j = go.GetComponent<Jewel>();
       if (!j) {
         Logger.LogError("unable to find a jewel component.");
@@ -556,9 +556,7 @@ public partial class Stage : CaramelBehaviour
     if (COL <= x || ROW <= y || x < 0 || y < 0) {
       return null;
     }
-    Jewel j = Jewel.board[x, y];
-
-    return j;
+    return Jewel.board[x, y];
   }
   #endregion
 #endregion

@@ -412,7 +412,7 @@ public class Sugar {
       } case State.PromotionImageType: {
         if (parseInt(c, ref length)) { break; }
         // Type 1 is a button; any other value, including zero, is a banner.
-        resultList[1] = (1 == length) ? (object)"Promoting.Button" : (object)"Promoting.Banner";
+        resultList[1] = (1 == length) ? "Promoting.Button" : "Promoting.Banner";
         length = 0;
         state = State.PromotionImageLength;
         break;

@@ -16,7 +16,7 @@ public class Tutorial01 : Stage.IReaction
 		// Index 5 shows tutorial 6. Every other index is used as given.
 		index = i == 5 ? 6 : i;
 		
-		_proceed = new System.Action<Stage>(ShowTutorial);
+		_proceed = ShowTutorial;
 	}
 	
 	public int index { get ; private set ; } 

@@ -68,8 +68,8 @@ internal class Versioning
 		}
 		catch(Exception e)
 		{
-			Logger.LogWarning.Invoke(e.Message);
-			Logger.LogError.Invoke(e.StackTrace);
+			Logger.LogWarning(e.Message);
+			Logger.LogError(e.StackTrace);
 		}
 		
 		_contents.Remove(0, _contents.Length);
@@ -86,8 +86,8 @@ internal class Versioning
 		}
 		catch (Exception e)
 		{
-			Logger.LogWarning.Invoke(e.StackTrace);
-			Logger.LogError.Invoke(e.Message);
+			Logger.LogWarning(e.StackTrace);
+			Logger.LogError(e.Message);
 		}
 	}
 	
@@ -104,12 +104,12 @@ internal class Versioning
 		}
 		catch(FileNotFoundException e)
 		{
-			Logger.LogWarning.Invoke(e.Message);
+			Logger.LogWarning(e.Message);
 		}
 		catch(Exception e)
 		{
-			Logger.LogWarning.Invoke(e.Message);
-			Logger.LogError.Invoke(e.StackTrace);
+			Logger.LogWarning(e.Message);
+			Logger.LogError(e.StackTrace);
 			File.Delete(_path);
 		}
 		

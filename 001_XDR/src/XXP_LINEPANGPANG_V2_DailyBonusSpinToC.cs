@@ -71,7 +71,7 @@ public sealed class XXP_LINEPANGPANG_V2_DailyBonusSpinToC : IMessage
 		Serializer.SaveUInt(stream, cash);
 		Serializer.SaveUShort(stream, hp);
 		// The count is sent big-endian so that Load's NetworkToHostOrder reads it back.
-		stream.Write(IPAddress.HostToNetworkOrder((int) inventory.Count));
+		stream.Write(IPAddress.HostToNetworkOrder(inventory.Count));
 		for(int i = 0; i < inventory.Count; i++)
 		{
 			Serializer.SaveUShort(stream, inventory[i]);

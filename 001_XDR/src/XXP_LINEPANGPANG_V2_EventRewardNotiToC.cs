@@ -70,7 +70,7 @@ public sealed class XXP_LINEPANGPANG_V2_EventRewardNotiToC : IMessage
 		Serializer.SaveInt(stream, type);
 		Serializer.SaveUShort(stream, hp);
 		Serializer.SaveUInt(stream, cash);
-		stream.Write(IPAddress.HostToNetworkOrder((int) inventory.Count));
+		stream.Write(IPAddress.HostToNetworkOrder(inventory.Count));
 		for(int i = 0; i < inventory.Count; i++)
 		{
 			Serializer.SaveUShort(stream, inventory[i]);

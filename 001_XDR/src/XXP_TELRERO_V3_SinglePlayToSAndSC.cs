@@ -43,24 +43,16 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 		// The 4 added here pays for the element count that Save writes as a raw big-endian Int32
 		// before the item codes. With 2 codes this adds 4 plus two long lengths.
 		num += 4;
-		using (List<long>.Enumerator enumerator = this.buyGameItemCodeList.GetEnumerator())
+		foreach (long current in this.buyGameItemCodeList)
 		{
-			while (enumerator.MoveNext())
-			{
-				long current = enumerator.Current;
-				num += Serializer.GetLongLength(current);
-			}
+			num += Serializer.GetLongLength(current);
 		}
 		// Same 4-byte count prefix, this time for the inventory list. With 3 entries it adds 4
 		// plus three byte lengths.
 		num += 4;
-		using (List<byte>.Enumerator enumerator2 = this.useInventoryItemList.GetEnumerator())
+		foreach (byte current in this.useInventoryItemList)
 		{
-			while (enumerator2.MoveNext())
-			{
-				byte current2 = enumerator2.Current;
-				num += Serializer.GetByteLength(current2);
-			}
+			num += Serializer.GetByteLength(current);
 		}
 		return num;
 	}
@@ -166,11 +158,9 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 		{
 			num += Serializer.GetIntLength(nMsgID);
 		}
-		int num2 = num;
-		XDR.IMessage value = this.rareItemInfo;
 		// The summed fields must match what Save writes, one for one, including the nested
 		// rareItemInfo.
-		return num2 + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.gameSeq) + Serializer.GetBooleanLength(this.isEnoughHP) + Serializer.GetUShortLength(this.hp) + Serializer.GetUShortLength(this.remainSec) + Serializer.GetUIntLength(this.cash) + Serializer.GetBooleanLength(this.enableRareItem) + Serializer.GetMessageLength(value);
+		return num + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.gameSeq) + Serializer.GetBooleanLength(this.isEnoughHP) + Serializer.GetUShortLength(this.hp) + Serializer.GetUShortLength(this.remainSec) + Serializer.GetUIntLength(this.cash) + Serializer.GetBooleanLength(this.enableRareItem) + Serializer.GetMessageLength(this.rareItemInfo);
 	}
 	public override void Save(BinaryWriter stream)
 	{
@@ -320,10 +310,8 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 		{
 			num += Serializer.GetIntLength(nMsgID);
 		}
-		int num2 = num;
-		XDR.IMessage value = this.myInfo;
 		// The summed fields must match what Save writes, one for one, including the nested myInfo.
-		return num2 + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.score) + Serializer.GetUIntLength(this.bonusScore) + Serializer.GetByteLength(this.bonusScoreRate) + Serializer.GetUIntLength(this.itemBonusScore) + Serializer.GetUIntLength(this.itemBonusScoreRate) + Serializer.GetUIntLength(this.rareItemBonusScore) + Serializer.GetUIntLength(this.rareItemBonusScoreRate) + Serializer.GetUIntLength(this.rewardExp) + Serializer.GetUIntLength(this.bestScore) + Serializer.GetBooleanLength(this.doRestart) + Serializer.GetMessageLength(value);
+		return num + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.score) + Serializer.GetUIntLength(this.bonusScore) + Serializer.GetByteLength(this.bonusScoreRate) + Serializer.GetUIntLength(this.itemBonusScore) + Serializer.GetUIntLength(this.itemBonusScoreRate) + Serializer.GetUIntLength(this.rareItemBonusScore) + Serializer.GetUIntLength(this.rareItemBonusScoreRate) + Serializer.GetUIntLength(this.rewardExp) + Serializer.GetUIntLength(this.bestScore) + Serializer.GetBooleanLength(this.doRestart) + Serializer.GetMessageLength(this.myInfo);
 	}
 	public override void Save(BinaryWriter stream)
 	{

@@ -479,10 +479,9 @@ internal class desc
 		// are never read.
 		FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public);
 		SortedList<string, PropertyInfo> sortedList = new SortedList<string, PropertyInfo>();
-		PropertyInfo[] array = properties;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < properties.Length; i++)
 		{
-			PropertyInfo propertyInfo = array[i];
+			PropertyInfo propertyInfo = properties[i];
 			if (propertyInfo.CanWrite)
 			{
 				sortedList.Add(propertyInfo.Name, propertyInfo);
@@ -492,12 +491,11 @@ internal class desc
 		// either side are reported one by one below.
 		if (sortedList.Count != fields.Length)
 		{
-			Logger.LogWarning.Invoke("dst = " + properties.Length + ", src = " + fields.Length);
+			Logger.LogWarning("dst = " + properties.Length + ", src = " + fields.Length);
 		}
-		FieldInfo[] array2 = fields;
-		for (int j = 0; j < array2.Length; j++)
+		for (int j = 0; j < fields.Length; j++)
 		{
-			FieldInfo fieldInfo = array2[j];
+			FieldInfo fieldInfo = fields[j];
 			PropertyInfo propertyInfo2;
 			// Each matched entry is removed, so whatever is left afterwards is a property with no
 			// source field.
@@ -510,7 +508,7 @@ internal class desc
 			}
 			else
 			{
-				Logger.LogError.Invoke("unable to find the static field that named - " + fieldInfo.Name);
+				Logger.LogError("unable to find the static field that named - " + fieldInfo.Name);
 			}
 		}
 		// Properties left here keep the previous language's text when SetLanguage is called again.
@@ -518,7 +516,7 @@ internal class desc
 		{
 			foreach (KeyValuePair<string, PropertyInfo> current in sortedList)
 			{
-				Logger.LogError.Invoke("unable to find the static field that named - " + current.Value.Name);
+				Logger.LogError("unable to find the static field that named - " + current.Value.Name);
 			}
 		}
 	}

@@ -6,7 +6,6 @@ public class FPS : CaramelBehaviour
     private int lastFrameCount;
 
     private string _fps = string.Empty;
-    public FPS() { }
 
     private static FPS _instance = null;
     void Start() {
