@@ -46,12 +46,12 @@ public class GatchaItem : MonoBehaviour
 			_itemCount.Hide(false);
 			_itemIcon.Hide(true);
 			
-			string value2 = value.ToString();
+			string categoryName = value.ToString();
 
 			int cnt = 0;
 			// Reads the count from the last character of the name. "Multiplier3" gives 3, which
 			// plays frame 1. Max has no digit, so it logs an error and plays frame 0.
-			if(int.TryParse(value2[value2.Length - 1].ToString(), out cnt))
+			if(int.TryParse(categoryName[categoryName.Length - 1].ToString(), out cnt))
 			{
 				if(cnt == 1)
 				{

@@ -49,11 +49,11 @@ public class GiftControl : CaramelBehaviour
 	
 	void MakeFriendListItems()
 	{
-		UIScrollList friendList = null;
+		UIScrollList rankingList = null;
 		try
 		{
 			// A missing lobby instance is logged and leaves the send list empty.
-			friendList = LobbyControl.instance._rankingList;
+			rankingList = LobbyControl.instance._rankingList;
 		}
 		catch (Exception e)
 		{
@@ -62,10 +62,10 @@ public class GiftControl : CaramelBehaviour
 			return;
 		}
 		
-		int count = friendList.Count;
+		int count = rankingList.Count;
 		for (int i=0; i<count; ++i)
 		{
-			RankingListItem elem = friendList.GetItem(i) as RankingListItem;
+			RankingListItem elem = rankingList.GetItem(i) as RankingListItem;
 			if (elem == null)
 			{ continue; }
 			// 엘리먼트가 존재하지 않으면 continue;

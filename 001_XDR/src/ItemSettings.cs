@@ -105,10 +105,10 @@ public class ItemSettings : Skills.RandomSelector, Stage.IReaction
         // Three attempts. A failed Select is logged and still uses up an attempt.
         while (count-- > 0)
         {
-            var item = this.Select();
-            if (item)
+            var jewel = this.Select();
+            if (jewel)
             {
-                item.Hyperize(equips[UnityEngine.Random.Range(0, equips.Length)]);
+                jewel.Hyperize(equips[UnityEngine.Random.Range(0, equips.Length)]);
             }
             else
             {
@@ -127,10 +127,10 @@ public class ItemSettings : Skills.RandomSelector, Stage.IReaction
 
         while (count-- > 0)
         {
-            var item = this.Select();
-            if (item)
+            var jewel = this.Select();
+            if (jewel)
             {
-                item.Hyperize(equips[UnityEngine.Random.Range(0, equips.Length)]);
+                jewel.Hyperize(equips[UnityEngine.Random.Range(0, equips.Length)]);
             }
             else
             {

@@ -174,8 +174,8 @@ public class Jewel : MonoBehaviour {
     {
         get
         {
-            int akn = (int)Category.Max;
-            return hyper && sprite.CurAnimIndex >= akn && !(sprite.CurAnimIndex >= akn * 3);
+            int colorCount = (int)Category.Max;
+            return hyper && sprite.CurAnimIndex >= colorCount && !(sprite.CurAnimIndex >= colorCount * 3);
         }
     }
     public bool hyperNominee
@@ -183,8 +183,8 @@ public class Jewel : MonoBehaviour {
         get
         {
             if (!hyper) return false;
-            int akn = (int)Category.Max;
-            return sprite.CurAnimIndex < akn && !(sprite.CurAnimIndex < 0);
+            int colorCount = (int)Category.Max;
+            return sprite.CurAnimIndex < colorCount && !(sprite.CurAnimIndex < 0);
         }
     }
     public static void NewStage(Stage s) {
@@ -410,12 +410,12 @@ public class Jewel : MonoBehaviour {
 
     public bool movable {
         get {
-            bool l = _landed;
+            bool wasLanded = _landed;
             // Exchange refuses unlanded jewels, so landed is forced true for the test and then
             // restored.
             _landed = true;
             bool hit = HitTest(Direction.Top, false) || HitTest(Direction.Left, false) || HitTest(Direction.Right, false) ||HitTest(Direction.Bottom, false);
-            _landed = l;
+            _landed = wasLanded;
             return hit;
         }
     }
@@ -599,11 +599,11 @@ public class Jewel : MonoBehaviour {
             from.z--;
             Vector3 to = transform.localPosition;
             to.z = from.z;
-            float start = 0.5f;
+            float duration = 0.5f;
             ball.transform.parent = transform.parent;
             // The ball flies one unit nearer the camera from the rainbow-ball widget to this
             // jewel, then is released. With no pooled ball the promotion happens at once.
-            AnimatePosition.Do(ball, EZAnimation.ANIM_MODE.To, from, to, EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.CubicEaseOut), start, 0f, null, (anim) => {
+            AnimatePosition.Do(ball, EZAnimation.ANIM_MODE.To, from, to, EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.CubicEaseOut), duration, 0f, null, (anim) => {
                 hyperEffects.Release(ball);
                 MakeBigHead();
             });

@@ -5,29 +5,29 @@ using System.Collections.Generic;
 /// </summary>
 public class JewelSet : IEnumerable<Jewel>
 {
-    List<Jewel> _contianer = new List<Jewel>(8);
+    List<Jewel> _container = new List<Jewel>(8);
 
-    IEnumerator<Jewel> IEnumerable<Jewel>.GetEnumerator() { return _contianer.GetEnumerator(); }
-    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return _contianer.GetEnumerator(); }
+    IEnumerator<Jewel> IEnumerable<Jewel>.GetEnumerator() { return _container.GetEnumerator(); }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return _container.GetEnumerator(); }
 
     /// <summary>
     /// Returns false and adds nothing when the jewel is already present.
     /// </summary>
     public bool Add(Jewel item) {
-        if (_contianer.Contains(item)) {
+        if (_container.Contains(item)) {
             return false;
         }
-        _contianer.Add(item);
+        _container.Add(item);
         return true;
     }
 
     public bool Contains(Jewel item) {
-        return _contianer.Contains(item);
+        return _container.Contains(item);
     }
 
     public void Clear() {
-        _contianer.Clear();
+        _container.Clear();
     }
 
-    public int Count { get { return _contianer.Count; } }
+    public int Count { get { return _container.Count; } }
 }

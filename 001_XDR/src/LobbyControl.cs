@@ -1364,9 +1364,9 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		
 		// Here friendIndex indexes the ranking list, while the other replies apply it to
 		// _friendList.
-		RankingListItem addFriendbtn = _rankingList.GetItem(msg.friendIndex) as RankingListItem;
-		if (addFriendbtn) {
-			addFriendbtn._giftButton.controlIsEnabled = false;
+		RankingListItem rankingItem = _rankingList.GetItem(msg.friendIndex) as RankingListItem;
+		if (rankingItem) {
+			rankingItem._giftButton.controlIsEnabled = false;
 		}
 	}
 	
@@ -1644,11 +1644,11 @@ public class LobbyControl : CaramelBehaviour, Scene {
 		
 		_friendList.ClearList(true);
 		// The state is captured before SetState(Main) overwrites it.
-		var close = state;
+		var closedState = state;
 		SetState(LobbyState.Main);
 		// Closing a share list brings back, on the main board, the result object the list was
 		// opened over.
-		if (close == LobbyState.ShareScore || close == LobbyState.ShareLevelup) {
+		if (closedState == LobbyState.ShareScore || closedState == LobbyState.ShareLevelup) {
 			_friendList.preObj.transform.parent = _states[(int)LobbyState.Main].transform; // Main Board
 			_friendList.preObj.transform.localPosition = new Vector3(320, -480, -50);
 			_friendList.preObj.SetActiveRecursively(true);

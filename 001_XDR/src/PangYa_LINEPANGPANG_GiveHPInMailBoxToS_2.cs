@@ -55,9 +55,9 @@ public sealed class PangYa_LINEPANGPANG_GiveHPInMailBoxToS_2 : XDR.IMessage {
     
     public override void Load(System.IO.BinaryReader stream) {
         if ( !bSubMessageFlag ) {
-            int nMsgLength = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+            int msgID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
             // An ID mismatch throws XDRException before userNo, mailIndex or mailID is read.
-            if ( nMsgLength != nMsgID ) {
+            if ( msgID != nMsgID ) {
                 throw new XDR.XDRException("PangYa_LINEPANGPANG_GiveHPInMailBoxToS_2.Load() - Invalid message identifier");
             }
         }

@@ -55,8 +55,8 @@ public sealed class PangYa_LINEPANGPANG_UseHPInMailBoxToS_2 : XDR.IMessage {
     
     public override void Load(System.IO.BinaryReader stream) {
         if ( !bSubMessageFlag ) {
-            int nMsgLength = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-            if ( nMsgLength != nMsgID ) {
+            int msgID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+            if ( msgID != nMsgID ) {
                 throw new XDR.XDRException("PangYa_LINEPANGPANG_UseHPInMailBoxToS_2.Load() - Invalid message identifier");
             }
         }

@@ -78,9 +78,9 @@ public class Report : PackedSprite
 		sprite.Hide(false);
 		RefreshColor(sprite);
 		// Keeps the sprite fully inside x 0–640 and y 0 to -650.
-		var w = UnityEngine.Random.Range(0.0f + sprite.width * 0.5f, 640.0f - sprite.width * 0.5f);
-		var h = UnityEngine.Random.Range(0.0f- sprite.height * 0.5f, -650.0f + sprite.height * 0.5f);
-		sprite.transform.position = new Vector3(w, h, 135.0f);
+		var x = UnityEngine.Random.Range(0.0f + sprite.width * 0.5f, 640.0f - sprite.width * 0.5f);
+		var y = UnityEngine.Random.Range(0.0f- sprite.height * 0.5f, -650.0f + sprite.height * 0.5f);
+		sprite.transform.position = new Vector3(x, y, 135.0f);
 		sprite.PlayAnim(0);
 	}
 }

@@ -195,10 +195,10 @@ public class Result : CaramelBehaviour
 			
 			if (_lstResult.Count == 0) //모든 팝업창이 닫히면...
 			{
-				UIScrollList ret = _rankingList.GetComponent<UIScrollList>();
-				if (ret) 
+				UIScrollList scrollList = _rankingList.GetComponent<UIScrollList>();
+				if (scrollList) 
 				{
-					ret.ClearList(true);
+					scrollList.ClearList(true);
 				}
 				
 				int mask = 1 << LayerMask.NameToLayer("Result");

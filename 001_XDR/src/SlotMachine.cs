@@ -358,14 +358,14 @@ public class SlotMachine : CaramelBehaviour {
 			} else {
 				// playthrough에서 올라왔거나 서버에서 온 값에 따라 적용되는 슬롯이 결정되면 여기서 슬롯을 잡아준다.
 				Array categories = Enum.GetValues(typeof(GatchaItem.Category));
-				List<GatchaItem.Category> listingCosistCategories = new List<GatchaItem.Category>((GatchaItem.Category[])categories);
-				listingCosistCategories.Remove(GatchaItem.Category.Max);
-				List<GatchaItem.Category> luckyCategories = new List<GatchaItem.Category>(listingCosistCategories.Count);
+				List<GatchaItem.Category> remainingCategories = new List<GatchaItem.Category>((GatchaItem.Category[])categories);
+				remainingCategories.Remove(GatchaItem.Category.Max);
+				List<GatchaItem.Category> luckyCategories = new List<GatchaItem.Category>(remainingCategories.Count);
 				// 중복없이 추출하기 위해 나온 것은 다시 뽑지 않는다.
-				while(listingCosistCategories.Count > 0 && luckyCategories.Count < capacity) {
-					int index = UnityEngine.Random.Range(0, listingCosistCategories.Count);
-					luckyCategories.Add(listingCosistCategories[index]);
-					listingCosistCategories.RemoveAt(index);
+				while(remainingCategories.Count > 0 && luckyCategories.Count < capacity) {
+					int index = UnityEngine.Random.Range(0, remainingCategories.Count);
+					luckyCategories.Add(remainingCategories[index]);
+					remainingCategories.RemoveAt(index);
 				}
 				_slotAlignment = luckyCategories.ToArray();
 			}

@@ -210,16 +210,16 @@ public class Speaker : MonoBehaviour
 		{
 			// Takes the part after the last slash. For example, "Compressed/Stream/Pang_bgm_lobby"
 			// becomes "Pang_bgm_lobby", which is compared with the names of loaded clips.
-			int unmatch = filename.LastIndexOf('/');
-			string match = filename.Substring(unmatch+1);
+			int lastSlash = filename.LastIndexOf('/');
+			string clipName = filename.Substring(lastSlash+1);
 			
-			foreach(AudioClip i in _clips.Values)
+			foreach(AudioClip cached in _clips.Values)
 			{
-				if(i != null && i.name == match)
+				if(cached != null && cached.name == clipName)
 	 			{
 					// Returning right after the set keeps the enumeration of _clips from continuing
 					// over a modified list. The tag may already be there when the map was rebuilt.
-					_clips[tag] = i; //같은 리스소가 있으면 추가만 하고 로딩은 생략
+					_clips[tag] = cached; //같은 리스소가 있으면 추가만 하고 로딩은 생략
 					Logger.Log("already loaded AudioClip : " + filename);
 					return true;
 	 			}
@@ -230,16 +230,16 @@ public class Speaker : MonoBehaviour
 			Logger.LogError("tag (" + tag + ") does not have a filename.");
 		}
 		
-		AudioClip test;
-		if(_clips.TryGetValue(tag, out test)) //이미 추가되어 있으면 로딩 생략
+		AudioClip clip;
+		if(_clips.TryGetValue(tag, out clip)) //이미 추가되어 있으면 로딩 생략
  		{
 			Logger.Log("already loaded AudioClip : " + tag.ToString());
 			return true;
  		}
 		
-		test = Resources.Load("Audio/"+filename, typeof(AudioClip)) as AudioClip;
+		clip = Resources.Load("Audio/"+filename, typeof(AudioClip)) as AudioClip;
 		
-		if(test == null) //로딩에 실패했으면...
+		if(clip == null) //로딩에 실패했으면...
 		{
  			Logger.LogError("unable to find audio clip  : " + filename);
  			return false;
@@ -247,12 +247,12 @@ public class Speaker : MonoBehaviour
 		
 		try
 		{
-			_clips.Add(tag, test);
+			_clips.Add(tag, clip);
 		}
 		catch(System.ArgumentException)
 		{
 			//실패해도 진행하는데 문제는 없음
-			Logger.LogError(tag + " is already exist. : " + test.name);
+			Logger.LogError(tag + " is already exist. : " + clip.name);
 		}
 		return true;
 	}
@@ -298,7 +298,7 @@ public class Speaker : MonoBehaviour
 			return clip;
 		}
 		
-		System.Func<bool> Connect = () =>
+		System.Func<bool> tryLoad = () =>
 		{
 			if(LoadClip(tag))
 			{
@@ -309,14 +309,14 @@ public class Speaker : MonoBehaviour
 				return false;
 			}
 		};
-		if(Connect())
+		if(tryLoad())
 		{
 			return clip;
 		}
 		
 		TagClips();
 		//SoundTags랑 파일위치를 강제 복사했기 때문에 무조건 성공할 거여야함
-		return Connect() ? clip : null;
+		return tryLoad() ? clip : null;
 	}
 	
 	/// <summary>
@@ -365,10 +365,10 @@ public class Speaker : MonoBehaviour
 	{
 		if( tag == SoundTags.HyperExp1 )
 		{
-			float delay = 0 ;
-			// A missing entry leaves the delay at 0, so the first request always passes.
-			_barrier.TryGetValue(tag, out delay) ;
-			if( Time.time < delay ) return ;
+			float barrierTime = 0 ;
+			// A missing entry leaves the barrier time at 0, so the first request always passes.
+			_barrier.TryGetValue(tag, out barrierTime) ;
+			if( Time.time < barrierTime ) return ;
 		}
 		
 		_reservations.Add(tag);

@@ -56,9 +56,9 @@ public sealed class XXP_LINEPANGPANG_GiveHPInMailBoxToC_2 : XDR.IMessage {
     
     public override void Load(System.IO.BinaryReader stream) {
         if ( !bSubMessageFlag ) {
-            int nMsgLength = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+            int msgID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
             // The value read is compared to nMsgID. On a mismatch it throws and loads no fields.
-            if ( nMsgLength != nMsgID ) {
+            if ( msgID != nMsgID ) {
                 throw new XDR.XDRException("XXP_LINEPANGPANG_GiveHPInMailBoxToC_2.Load() - Invalid message identifier");
             }
         }

@@ -54,10 +54,10 @@ public sealed class XXP_LINEPANGPANG_UseHPInMailBoxToC_2 : XDR.IMessage {
     
     public override void Load(System.IO.BinaryReader stream) {
         if ( !bSubMessageFlag ) {
-            int nMsgLength = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+            int msgID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
             // A mismatch throws after the four ID bytes are consumed, and every field keeps its
             // previous value.
-            if ( nMsgLength != nMsgID ) {
+            if ( msgID != nMsgID ) {
                 throw new XDR.XDRException("XXP_LINEPANGPANG_UseHPInMailBoxToC_2.Load() - Invalid message identifier");
             }
         }

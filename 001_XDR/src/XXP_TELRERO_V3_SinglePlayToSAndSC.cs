@@ -34,27 +34,27 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 	}
 	public override int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(nMsgID);
+			nLength += Serializer.GetIntLength(nMsgID);
 		}
-		num += Serializer.GetLongLength(this.userNo);
+		nLength += Serializer.GetLongLength(this.userNo);
 		// The 4 added here pays for the element count that Save writes as a raw big-endian Int32
 		// before the item codes. With 2 codes this adds 4 plus two long lengths.
-		num += 4;
+		nLength += 4;
 		foreach (long current in this.buyGameItemCodeList)
 		{
-			num += Serializer.GetLongLength(current);
+			nLength += Serializer.GetLongLength(current);
 		}
 		// Same 4-byte count prefix, this time for the inventory list. With 3 entries it adds 4
 		// plus three byte lengths.
-		num += 4;
+		nLength += 4;
 		foreach (byte current in this.useInventoryItemList)
 		{
-			num += Serializer.GetByteLength(current);
+			nLength += Serializer.GetByteLength(current);
 		}
-		return num;
+		return nLength;
 	}
 	/// <summary>
 	/// The write order here is the wire layout. GetLength and Load must list the same fields in the
@@ -75,9 +75,9 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 			Serializer.SaveLong(stream, current);
 		}
 		stream.Write(IPAddress.HostToNetworkOrder(this.useInventoryItemList.Count));
-		foreach (byte current2 in this.useInventoryItemList)
+		foreach (byte current in this.useInventoryItemList)
 		{
-			Serializer.SaveByte(stream, current2);
+			Serializer.SaveByte(stream, current);
 		}
 	}
 	public override void Load(BinaryReader stream)
@@ -86,8 +86,8 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 		{
 			// The ID is read and consumed before it is checked. On a mismatch the stream is
 			// already 4 bytes further on when the exception is thrown.
-			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != nMsgID)
+			int msgID = IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (msgID != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayStartToS.Load() - Invalid message identifier");
 			}
@@ -97,18 +97,18 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToS : XDR.IMessage
 		// contents.
 		this.buyGameItemCodeList.Clear();
 		// A negative count read here skips the loop and leaves the list empty.
-		int num = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int i = 0; i < num; i++)
+		int buyGameItemCodeListCount = IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < buyGameItemCodeListCount; i++)
 		{
 			long item = Serializer.LoadLong(stream);
 			this.buyGameItemCodeList.Add(item);
 		}
 		this.useInventoryItemList.Clear();
-		int num2 = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int j = 0; j < num2; j++)
+		int useInventoryItemListCount = IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int j = 0; j < useInventoryItemListCount; j++)
 		{
-			byte item2 = Serializer.LoadByte(stream);
-			this.useInventoryItemList.Add(item2);
+			byte item = Serializer.LoadByte(stream);
+			this.useInventoryItemList.Add(item);
 		}
 	}
 	public override void SetSubMessageFlag(bool bSubMessageFlag)
@@ -153,14 +153,14 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 	}
 	public override int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(nMsgID);
+			nLength += Serializer.GetIntLength(nMsgID);
 		}
 		// The summed fields must match what Save writes, one for one, including the nested
 		// rareItemInfo.
-		return num + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.gameSeq) + Serializer.GetBooleanLength(this.isEnoughHP) + Serializer.GetUShortLength(this.hp) + Serializer.GetUShortLength(this.remainSec) + Serializer.GetUIntLength(this.cash) + Serializer.GetBooleanLength(this.enableRareItem) + Serializer.GetMessageLength(this.rareItemInfo);
+		return nLength + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.gameSeq) + Serializer.GetBooleanLength(this.isEnoughHP) + Serializer.GetUShortLength(this.hp) + Serializer.GetUShortLength(this.remainSec) + Serializer.GetUIntLength(this.cash) + Serializer.GetBooleanLength(this.enableRareItem) + Serializer.GetMessageLength(this.rareItemInfo);
 	}
 	public override void Save(BinaryWriter stream)
 	{
@@ -181,8 +181,8 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayStartToC : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != nMsgID)
+			int msgID = IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (msgID != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayStartToC.Load() - Invalid message identifier");
 			}
@@ -229,12 +229,12 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToS : XDR.IMessage
 	}
 	public override int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(nMsgID);
+			nLength += Serializer.GetIntLength(nMsgID);
 		}
-		return num + Serializer.GetLongLength(this.userNo) + Serializer.GetUIntLength(this.gameSeq) + Serializer.GetUIntLength(this.score);
+		return nLength + Serializer.GetLongLength(this.userNo) + Serializer.GetUIntLength(this.gameSeq) + Serializer.GetUIntLength(this.score);
 	}
 	public override void Save(BinaryWriter stream)
 	{
@@ -250,8 +250,8 @@ public sealed class XXP_TELRERO_V3_SinglePlayResultToS : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != nMsgID)
+			int msgID = IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (msgID != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_TELRERO_V3_SinglePlayResultToS.Load() - Invalid message identifier");
 			}
@@ -305,13 +305,13 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 	}
 	public override int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(nMsgID);
+			nLength += Serializer.GetIntLength(nMsgID);
 		}
 		// The summed fields must match what Save writes, one for one, including the nested myInfo.
-		return num + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.score) + Serializer.GetUIntLength(this.bonusScore) + Serializer.GetByteLength(this.bonusScoreRate) + Serializer.GetUIntLength(this.itemBonusScore) + Serializer.GetUIntLength(this.itemBonusScoreRate) + Serializer.GetUIntLength(this.rareItemBonusScore) + Serializer.GetUIntLength(this.rareItemBonusScoreRate) + Serializer.GetUIntLength(this.rewardExp) + Serializer.GetUIntLength(this.bestScore) + Serializer.GetBooleanLength(this.doRestart) + Serializer.GetMessageLength(this.myInfo);
+		return nLength + Serializer.GetIntLength(this.errCode) + Serializer.GetUIntLength(this.score) + Serializer.GetUIntLength(this.bonusScore) + Serializer.GetByteLength(this.bonusScoreRate) + Serializer.GetUIntLength(this.itemBonusScore) + Serializer.GetUIntLength(this.itemBonusScoreRate) + Serializer.GetUIntLength(this.rareItemBonusScore) + Serializer.GetUIntLength(this.rareItemBonusScoreRate) + Serializer.GetUIntLength(this.rewardExp) + Serializer.GetUIntLength(this.bestScore) + Serializer.GetBooleanLength(this.doRestart) + Serializer.GetMessageLength(this.myInfo);
 	}
 	public override void Save(BinaryWriter stream)
 	{
@@ -338,8 +338,8 @@ public sealed class XXP_LINEPANGPANG_V3_SinglePlayResultToC : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != nMsgID)
+			int msgID = IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (msgID != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_SinglePlayResultToC.Load() - Invalid message identifier");
 			}
@@ -388,12 +388,12 @@ public sealed class XXP_LINEPANGPANG_V3_DailyBonusInfoToS : XDR.IMessage
 	}
 	public override int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Serializer.GetIntLength(nMsgID);
+			nLength += Serializer.GetIntLength(nMsgID);
 		}
-		return num + Serializer.GetLongLength(this.userNo);
+		return nLength + Serializer.GetLongLength(this.userNo);
 	}
 	public override void Save(BinaryWriter stream)
 	{
@@ -407,8 +407,8 @@ public sealed class XXP_LINEPANGPANG_V3_DailyBonusInfoToS : XDR.IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int value = IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (value != nMsgID)
+			int msgID = IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (msgID != nMsgID)
 			{
 				throw new XDR.XDRException("XXP_LINEPANGPANG_V3_DailyBonusInfoToS.Load() - Invalid message identifier");
 			}

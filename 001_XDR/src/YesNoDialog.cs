@@ -45,21 +45,21 @@ public class YesNoDialog : CaramelBehaviour
 	{
 		// Detaching the yes/no group keeps _Show's recursive activation from reaching it, so only
 		// the okay style appears. It is then reattached at the dialog's origin.
-		Transform clone = instance._yesNoStyle;
-		clone.parent = null;
+		Transform yesNoStyle = instance._yesNoStyle;
+		yesNoStyle.parent = null;
 		instance._Show(msg, okay, deny);		
-		clone.parent = instance.transform;
-		clone.localPosition = Vector3.zero;
+		yesNoStyle.parent = instance.transform;
+		yesNoStyle.localPosition = Vector3.zero;
 	}
 	
 	public static void ShowYesNo(string msg, Action okay, Action deny)
 	{
 		// The okay group is detached the same way, so only the yes/no style appears.
-		Transform clone = instance._okayStyle;
-		clone.parent = null;
+		Transform okayStyle = instance._okayStyle;
+		okayStyle.parent = null;
 		instance._Show(msg, okay, deny);		
-		clone.parent = instance.transform;
-		clone.localPosition = Vector3.zero;
+		okayStyle.parent = instance.transform;
+		okayStyle.localPosition = Vector3.zero;
 	}
 	
 	private void _Show(string msg, Action okay, Action deny)

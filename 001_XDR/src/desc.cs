@@ -478,33 +478,33 @@ internal class desc
 		// Only public static fields are copied. Instance or non-public fields on the source type
 		// are never read.
 		FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public);
-		SortedList<string, PropertyInfo> sortedList = new SortedList<string, PropertyInfo>();
+		SortedList<string, PropertyInfo> writableProperties = new SortedList<string, PropertyInfo>();
 		for (int i = 0; i < properties.Length; i++)
 		{
 			PropertyInfo propertyInfo = properties[i];
 			if (propertyInfo.CanWrite)
 			{
-				sortedList.Add(propertyInfo.Name, propertyInfo);
+				writableProperties.Add(propertyInfo.Name, propertyInfo);
 			}
 		}
 		// A count mismatch only warns and the copy still runs. The names that are missing on
 		// either side are reported one by one below.
-		if (sortedList.Count != fields.Length)
+		if (writableProperties.Count != fields.Length)
 		{
 			Logger.LogWarning("dst = " + properties.Length + ", src = " + fields.Length);
 		}
 		for (int j = 0; j < fields.Length; j++)
 		{
 			FieldInfo fieldInfo = fields[j];
-			PropertyInfo propertyInfo2;
+			PropertyInfo targetProperty;
 			// Each matched entry is removed, so whatever is left afterwards is a property with no
 			// source field.
-			if (sortedList.TryGetValue(fieldInfo.Name, out propertyInfo2))
+			if (writableProperties.TryGetValue(fieldInfo.Name, out targetProperty))
 			{
 				// A source field whose value cannot be assigned to the property's type throws
 				// ArgumentException here and ends the whole copy.
-				propertyInfo2.SetValue(null, fieldInfo.GetValue(null), null);
-				sortedList.Remove(fieldInfo.Name);
+				targetProperty.SetValue(null, fieldInfo.GetValue(null), null);
+				writableProperties.Remove(fieldInfo.Name);
 			}
 			else
 			{
@@ -512,11 +512,11 @@ internal class desc
 			}
 		}
 		// Properties left here keep the previous language's text when SetLanguage is called again.
-		if (sortedList.Count > 0)
+		if (writableProperties.Count > 0)
 		{
-			foreach (KeyValuePair<string, PropertyInfo> current in sortedList)
+			foreach (KeyValuePair<string, PropertyInfo> unmatched in writableProperties)
 			{
-				Logger.LogError("unable to find the static field that named - " + current.Value.Name);
+				Logger.LogError("unable to find the static field that named - " + unmatched.Value.Name);
 			}
 		}
 	}
